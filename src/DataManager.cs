@@ -38,6 +38,15 @@ public class DataManager : SingletonMonoBehaviour<DataManager>
 	private int effect_heal;	// 回復文字
 	private int effect_damage;	// ダメージ文字
 
+	// 演出の設定値（1で表示）
+	public static class EffectAttack
+	{
+		public const int NORMAL = 1;
+	}
+	public static class EffectCoin
+	{
+		public const int NORMAL = 1;
+	}
 
 
 

@@ -82,7 +82,7 @@ public class ScriptGacha : MonoBehaviour
 			SingletonMonoBehaviour<PrefabPoolManager>.Instance.GetPrefab("Prefab/2D_PickItem_04", Vector2.zero, 3);
 			GameObject ins = Instantiate(Resources.Load<GameObject> ("Prefab/Player")) as GameObject;
 			ins.transform.SetParent(SingletonMonoBehaviour<PlayManager>.Instance.GetCanvas ().transform, false);
-			ins.GetComponent<ScriptPlayer>().SetData(no);
+			ins.GetComponent<ScriptPlayer>().SetData(no, 1, 1, 1);
 			SingletonMonoBehaviour<CharactorManager>.Instance.AddPlayer(ins.GetComponent<ScriptPlayer>());
 			image_chara.transform.Jump(30, 1.2f, 0.8f);
 			SingletonMonoBehaviour<PrefabPoolManager>.Instance.GetPrefab("Prefab/2D_Sing_01", Vector2.zero, 3);

@@ -429,7 +429,7 @@ public class ScriptPlayer : MonoBehaviour
 			// クリティカル
 
 			damage *= (decimal)GetCriScale();
-			effect = "e-lightning-hit-1";
+			effect = "Prefab/e-lightning-hit-1";
 			se = "se_attack_cri";
 			is_cri = true;
 		}

@@ -53,7 +53,7 @@ public class ScriptReview : MonoBehaviour
 		else if(val == 2)
 		{
 			// もうしない
-			SingletonMonoBehaviour<DataBaseManager>.Instance.SetData("REVIEW", 1);
+			SingletonMonoBehaviour<DataManager>.Instance.SetReview();
 
 			// SEを鳴らす
 			SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("se_close", 0);

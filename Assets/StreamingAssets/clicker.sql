@@ -1,0 +1,80 @@
+-- Save database of the clicker game: run once by SqliteDatabase to make clicker.db in a new save folder.
+-- Columns read with GetInt or (int) are INTEGER, those read with GetString or (string) are TEXT.
+
+CREATE TABLE Main (
+    SE INTEGER,
+    BGM INTEGER,
+    VOICE INTEGER,
+    NAME TEXT,
+    REVIEW INTEGER,
+    LOGINCOUNT INTEGER,
+    LASTTIME TEXT,
+    PLAYTIME INTEGER,
+    LOGINDATE INTEGER,
+    TUTORIAL INTEGER,
+    EFFECTATTACK INTEGER,
+    EFFECTCOIN INTEGER,
+    EFFECTHEAL INTEGER,
+    EFFECTDAMAGE INTEGER,
+    COIN TEXT,
+    DIA INTEGER,
+    FLOOR INTEGER,
+    BEST_FLOOR INTEGER,
+    TENSEI INTEGER,
+    ENEMYHP TEXT,
+    ENEMYNO INTEGER,
+    NCMB_ID TEXT,
+    TOTAL_ENEMY INTEGER,
+    TOTAL_DIA INTEGER
+);
+
+-- The values that DataBaseManager.Reset() writes, with TOTAL_ENEMY and TOTAL_DIA 0.
+INSERT INTO Main (SE, BGM, VOICE, NAME, REVIEW, LOGINCOUNT, LASTTIME, PLAYTIME, LOGINDATE, TUTORIAL,
+                  EFFECTATTACK, EFFECTCOIN, EFFECTHEAL, EFFECTDAMAGE, COIN, DIA, FLOOR, BEST_FLOOR,
+                  TENSEI, ENEMYHP, ENEMYNO, NCMB_ID, TOTAL_ENEMY, TOTAL_DIA)
+VALUES (7, 7, 7, '', 0, 0, '2000/01/01 00:00:00', 0, 20000101, 0,
+        1, 1, 1, 1, '0', 0, 1, 1,
+        0, '0', -1, '', 0, 0);
+
+CREATE TABLE Charactor (
+    NO INTEGER,
+    LEVEL INTEGER,
+    COUNT INTEGER,
+    VISIBLE INTEGER,
+    SUB1 INTEGER,
+    SUB2 INTEGER
+);
+
+CREATE TABLE Ability (
+    CHARANO INTEGER,
+    NO INTEGER,
+    KIND INTEGER,
+    RARE INTEGER,
+    VALUE INTEGER,
+    SUB1 INTEGER,
+    SUB2 INTEGER
+);
+
+CREATE TABLE Enemy (
+    NAME TEXT,
+    COUNT INTEGER,
+    SUB1 INTEGER,
+    SUB2 INTEGER
+);
+
+CREATE TABLE Skill (
+    NO INTEGER,
+    LEVEL INTEGER,
+    COOLTIME TEXT
+);
+
+-- Skill 0 (tap) never drops below level 1; the others start at 0.
+INSERT INTO Skill (NO, LEVEL, COOLTIME) VALUES
+    (0, 1, '2000/01/01 00:00:00'),
+    (1, 0, '2000/01/01 00:00:00'),
+    (2, 0, '2000/01/01 00:00:00'),
+    (3, 0, '2000/01/01 00:00:00'),
+    (4, 0, '2000/01/01 00:00:00'),
+    (5, 0, '2000/01/01 00:00:00'),
+    (6, 0, '2000/01/01 00:00:00'),
+    (7, 0, '2000/01/01 00:00:00');

@@ -1,0 +1,115 @@
+// Stand-in for the NCMB SDK's NCMBQuery<T>: filters, sorts, limits and counts the records of the local store (NCMBStore).
+using System;
+using System.Collections.Generic;
+
+namespace NCMB
+{
+    public class NCMBQuery<T> where T : NCMBObject
+    {
+        private readonly string className;
+        private readonly List<NCMBStore.Condition> conditions = new List<NCMBStore.Condition>();
+        private readonly List<string> descendingKeys = new List<string>();
+
+        public NCMBQuery(string className)
+        {
+            this.className = className;
+            Limit = 0;
+        }
+
+        public string ClassName
+        {
+            get { return className; }
+        }
+
+        // Most records FindAsync hands back; 0 or less: no limit.
+        public int Limit { get; set; }
+
+        public NCMBQuery<T> WhereEqualTo(string key, object value)
+        {
+            conditions.Add(new NCMBStore.Condition(key, NCMBStore.Operator.Equal, value));
+            return this;
+        }
+
+        public NCMBQuery<T> WhereGreaterThan(string key, object value)
+        {
+            conditions.Add(new NCMBStore.Condition(key, NCMBStore.Operator.Greater, value));
+            return this;
+        }
+
+        // Replaces the sort order with this one key (largest first).
+        public NCMBQuery<T> OrderByDescending(string key)
+        {
+            descendingKeys.Clear();
+            descendingKeys.Add(key);
+            return this;
+        }
+
+        // Adds a key that breaks ties of the keys before it (largest first).
+        public NCMBQuery<T> AddDescendingOrder(string key)
+        {
+            descendingKeys.Add(key);
+            return this;
+        }
+
+        public void FindAsync(NCMBQueryCallback<T> callback)
+        {
+            List<T> result = null;
+            NCMBException error = null;
+            try
+            {
+                result = new List<T>();
+                foreach (NCMBStore.Record record in NCMBStore.Find(className, conditions, descendingKeys, Limit))
+                {
+                    T obj = Make();
+                    obj.Fill(record.ObjectId, record.Fields);
+                    result.Add(obj);
+                }
+            }
+            catch (NCMBException e)
+            {
+                result = null;
+                error = e;
+            }
+
+            UnityEngine.Engine.NextFrame(() =>
+            {
+                if (callback != null)
+                {
+                    callback(result, error);
+                }
+            });
+        }
+
+        // Counts every matching record; Limit does not apply.
+        public void CountAsync(NCMBCountCallback callback)
+        {
+            int count = 0;
+            NCMBException error = null;
+            try
+            {
+                count = NCMBStore.Find(className, conditions, descendingKeys, 0).Count;
+            }
+            catch (NCMBException e)
+            {
+                error = e;
+            }
+
+            UnityEngine.Engine.NextFrame(() =>
+            {
+                if (callback != null)
+                {
+                    callback(count, error);
+                }
+            });
+        }
+
+        private T Make()
+        {
+            if (typeof(T) == typeof(NCMBObject))
+            {
+                return (T)new NCMBObject(className);
+            }
+            return (T)Activator.CreateInstance(typeof(T), new object[] { className });
+        }
+    }
+}
