@@ -377,6 +377,6 @@ public class DataManager : SingletonMonoBehaviour<DataManager>
 		base_gold += (floor_f - 1) / 5 + (decimal)Mathf.Pow(1.02f, (float)floor_f / 1.2f);
 
 		// カードコンプリートで増える。
-		base_gold += base_gold * (decimal)(SingletonMonoBehaviour<EnemyManager>.Instance.GetCardPercent () / 100);
+		base_gold += base_gold * (decimal)SingletonMonoBehaviour<EnemyManager>.Instance.GetCardPercent () / 100;
 	}
 }

@@ -264,7 +264,7 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager>
 			}
 		} else if (floor % 10 == 0) {
 			if (hp > decimal.Parse ("1000000000000000000000000000")) {
-				hp = 999999999999999999;
+				hp = decimal.Parse ("9999999999999999999999999999");
 			} else {
 				hp *= 10;
 			}
