@@ -15,13 +15,18 @@ public sealed class TestGame : IDisposable
     public readonly string Folder = Path.Combine(Path.GetTempPath(), "clicker-test-" + Guid.NewGuid().ToString("N"));
     public readonly Host Host;
 
-    public TestGame(bool skipTutorial = true, int seed = 1)
+    /// <summary>No login bonus and no time-away coins at start.</summary>
+    public const string Quiet = "update Main set LOGINDATE = 20991231, LASTTIME = '2099/01/01 00:00:00'";
+
+    /// <param name="setup">SQL run on the new save before the game starts (statements split by ';').</param>
+    public TestGame(string setup = null, bool skipTutorial = true, bool start = true, int seed = 1)
     {
         Engine.Reset();
         UnityEngine.Random.InitState(seed);
         Host = new Host(Folder, false);
         if (skipTutorial) Sql("update Main set TUTORIAL = 39");
-        Start();
+        foreach (var statement in (setup ?? string.Empty).Split(';', StringSplitOptions.RemoveEmptyEntries)) Sql(statement);
+        if (start) Start();
     }
 
     /// <summary>Loads the title scene and waits until the play scene has started.</summary>
@@ -42,6 +47,17 @@ public sealed class TestGame : IDisposable
 
     public DataTable Sql(string query) => new SqliteDatabase("clicker.db").ExecuteQuery(query);
     public int MainInt(string column) => (int)Sql("select " + column + " from Main").Rows[0][column];
+
+    public void Wait(float seconds) => Host.Wait(seconds);
+
+    /// <summary>The first active object named so, and its component T.</summary>
+    public T Find<T>(string name) where T : Component
+    {
+        var go = GameObject.Find(name);
+        return go == null ? null : go.GetComponent<T>();
+    }
+
+    public static T Get<T>(object target, string field) => Build.Field<T>(target, field);
 
     public void Run(params string[] commands)
     {
