@@ -119,6 +119,8 @@ public partial class JobTests
             float y = coin.transform.position.y;
             game.Run("swipe -2.8 " + y + " 2.8 " + y);
             Assert.True(DataManager.Instance.GetGold() > 0);
+            game.Run("wait 0.6", "tap 1");
+            Assert.Same(coin, game.Find<ScriptCoin>("Coin(Clone)"));
 
             PlayManager.Instance.DiaDrop(1);
             game.Wait(0.9f);
@@ -163,6 +165,16 @@ public partial class JobTests
                 Assert.Equal(1, TestGame.Get<int>(player, "type"));
             }
             Assert.True(game.Logged("se_heal"));
+        }
+    }
+
+    [Fact]
+    public void CriticalHitIsFollowedByTheNextAttack()
+    {
+        using (var game = new TestGame(TestGame.Quiet + OneChara + "; insert into Ability values (1, 1, 3, 6, 100, 0, 0)"))
+        {
+            game.Wait(25f);
+            Assert.True(game.Count("[sound] se_attack_cri") >= 2);
         }
     }
 
