@@ -227,6 +227,8 @@ public partial class JobTests
             game.Run("click button_right");
             Assert.Equal("No.2", status.text_no.text);
             Assert.Equal("3名(攻击+2%)", status.text_count.text);
+            game.Restart();
+            Assert.Equal(15, CharactorManager.Instance.GetPlayerData(1).GetCriPercent());
         }
     }
 

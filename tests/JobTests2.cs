@@ -126,6 +126,8 @@ public partial class JobTests
             Assert.Equal(get.text_name.text, PlayManager.Instance.text_other_scale_name.text);
             game.Run("click button_other_scale_twitter", "wait 1");
             Assert.True(game.Logged("「" + get.text_name.text + "」カードGET！"));
+            game.Restart();
+            Assert.Equal(1, EnemyManager.Instance.GetCardCount());
         }
     }
 

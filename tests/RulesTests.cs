@@ -90,6 +90,7 @@ public class RulesTests
     [InlineData(10, 10)]     // every tenth floor ×10
     [InlineData(100, 50)]    // every hundredth floor ×50 (not also ×10)
     [InlineData(3105, 0)]    // above floor 3104: the 28-nines cap
+    [InlineData(2990, 0)]    // a tenth floor whose ×10 would pass the decimal range: the same cap
     public void EnemyHpFollowsTheFloorFormula(int floor, int multiplier)
     {
         using (var game = new TestGame())
@@ -156,11 +157,11 @@ public class RulesTests
             Assert.Equal(BaseGold(3000), data.GetGetGold());
             decimal plain = data.GetGetGold();
 
-            // A 100% card (rare 6, one copy) doubles the base gold once it is recalculated.
-            Assert.NotNull(EnemyManager.Instance.AddEnemy("boss_r6_colossus"));
-            Assert.Equal(100, EnemyManager.Instance.GetCardPercent());
+            // A 5% card (rare 1, one copy) adds 5% once the base gold is recalculated.
+            Assert.NotNull(EnemyManager.Instance.AddEnemy("boss_r1_dragon"));
+            Assert.Equal(5, EnemyManager.Instance.GetCardPercent());
             data.CalcBaseGold();
-            Assert.Equal(plain * 2, data.GetGetGold());
+            Assert.True(Math.Abs(plain * 1.05m - data.GetGetGold()) < 0.000001m);
 
             // Gold Rush (skill 6) while active adds its atk in hundredths of a percent: level 1 is
             // 5000, i.e. +50%.
@@ -168,7 +169,7 @@ public class RulesTests
             SkillManager.Instance.SetButtonEnable(5);
             SkillManager.Instance.button_list[5].UseSkill();
             Assert.True(SkillManager.Instance.GetSkill(6));
-            Assert.True(Math.Abs(plain * 2 * 1.5m - data.GetGetGold()) < 0.000001m);
+            Assert.True(Math.Abs(plain * 1.05m * 1.5m - data.GetGetGold()) < 0.000001m);
         }
     }
 
