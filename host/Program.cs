@@ -232,7 +232,14 @@ public class Host
             if (lines.TryTake(out var command))
             {
                 Console.WriteLine("> " + command);
-                if (!host.Run(command)) break;
+                try
+                {
+                    if (!host.Run(command)) break;
+                }
+                catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
+                {
+                    Say("cannot read '" + command + "'");
+                }
             }
             else if (lines.IsCompleted) break;
             else host.Frame();

@@ -220,6 +220,8 @@ public static class Scenes
         s.text_10levelup_atk = Label(s.button_10levelup.transform, "text_10levelup_atk", "");
         s.button_100levelup = Button(s.transform, "button_100levelup", s, "OnLevelUp", 100);
         s.text_100levelup_atk = Label(s.button_100levelup.transform, "text_100levelup_atk", "");
+        s.button_10levelup.gameObject.SetActive(false);
+        s.button_100levelup.gameObject.SetActive(false);
         s.image_unlock = Add<Image>("image_unlock", s.transform);
         s.text_unlock = Label(s.image_unlock.transform, "text_unlock", "");
         return Wire(s);
