@@ -131,6 +131,8 @@ public static class Prefabs
         t.button_ok2 = Button(t.transform, "button_ok2", t, "OnOk2", null, "OK");
         t.button_ok2.gameObject.SetActive(false);
         t.button_cancel = Button(t.transform, "button_cancel", t, "OnCancel", null, "取消");
+        t.image_dia = Add<Image>("image_dia", t.transform);
+        t.text_dia = Label(t.image_dia.transform, "text_dia", "");
         Wire(t);
         t.image_flash.gameObject.SetActive(false);
         t.image_door_left.gameObject.SetActive(false);

@@ -43,6 +43,7 @@ public static class Scenes
         var title = Add<TitleGUI>("TitleGUI", canvas.transform);
         title.image_stage = Add<Image>("image_stage", title.transform);
         title.image_boss = Add<Image>("image_boss", title.transform);
+        title.slider_loading = Add<Slider>("slider_loading", title.transform);
         Wire(title);
     }
 

@@ -23,17 +23,20 @@ public partial class JobTests
             var dots = new HashSet<string>();
             string percent = null;
             float bar = 0;
+            var bars = new List<float>();
             for (int i = 0; i < 150 && Engine.ActiveScene == "title"; i++)
             {
                 dots.Add(title.text_loading.text);
                 percent = title.text_loading2.text;
                 bar = title.slider_loading.value;
+                bars.Add(bar);
                 game.Host.Frame();
             }
             Assert.Contains("Now Loading.", dots);
             Assert.Contains("Now Loading..", dots);
             Assert.Equal("100%", percent);
             Assert.Equal(1f, bar);
+            Assert.Contains(bars, b => b > 0 && b < 1);
             Assert.Equal("play", Engine.ActiveScene);
         }
     }

@@ -87,6 +87,7 @@ public partial class JobTests
         using (var game = new TestGame(TestGame.Quiet + "; update Main set FLOOR = 520, BEST_FLOOR = 520, COIN = '5000'; update Skill set LEVEL = 30 where NO = 0; update Skill set LEVEL = 3 where NO = 1; insert into Charactor values (1, 50, 1, 1, 0, 0)"))
         {
             game.Run("click ImageTensei", "wait 0.3", "click button_tensei", "wait 0.5", "click button_ok", "wait 6");
+            Assert.DoesNotContain("× 25", game.Screen);
             Assert.Equal(1, DataManager.Instance.GetFloor());
             Assert.Equal(1, DataManager.Instance.GetTensei());
             Assert.Equal(1, game.MainInt("TENSEI"));

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -107,6 +108,7 @@ public partial class JobTests
             Assert.True(game.Logged("[screenshot]"));
             Assert.True(game.Logged("1F爆進中！"));
             Assert.Contains(Engine.Log, l => l.StartsWith("[Share]") && l.Contains(game.Folder + "/ss.png"));
+            Assert.True(File.Exists(Path.Combine(game.Folder, "ss.png")));
             game.Run("click ImageChara", "wait 0.3", "click ImageCharaStatus", "wait 0.5", "click button_twitter 2", "wait 1");
             Assert.True(game.Logged("「灵梦」育成中！"));
         }

@@ -94,7 +94,12 @@ namespace UnityEngine
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         public static void OpenURL(string url) => Engine.Print("[open url] " + url);
-        public static void CaptureScreenshot(string filename) => Engine.Print("[screenshot] " + Path.Combine(persistentDataPath, filename));
+        public static void CaptureScreenshot(string filename)
+        {
+            // Nothing is drawn: a blank 1x1 placeholder PNG stands in for the capture.
+            File.WriteAllBytes(Path.Combine(persistentDataPath, filename), Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAAAAAA6fptVAAAACklEQVR4nGNoAAAAggCBd81ytgAAAABJRU5ErkJggg=="));
+            Engine.Print("[screenshot] " + Path.Combine(persistentDataPath, filename));
+        }
     }
 
     public static class SystemInfo
