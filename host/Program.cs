@@ -19,6 +19,7 @@ public class Host
     private readonly bool realTime;
     private readonly Stopwatch clock = Stopwatch.StartNew();
     private double nextFrameAt;
+    private bool paused;
 
     public Host(string saveFolder, bool realTime)
     {
@@ -31,7 +32,11 @@ public class Host
         Prefabs.Register();
     }
 
-    public void Start() => Engine.LoadScene("title");
+    public void Start()
+    {
+        paused = false;
+        Engine.LoadScene("title");
+    }
 
     /// <summary>Steps one frame (at 30 per second in real time).</summary>
     public void Frame()
@@ -43,7 +48,7 @@ public class Host
             if (wait > 0) Thread.Sleep((int)wait);
             else if (wait < -500) nextFrameAt = clock.Elapsed.TotalMilliseconds;
         }
-        Engine.Step(FrameTime);
+        if (!paused) Engine.Step(FrameTime);
     }
 
     public void Wait(float seconds)
@@ -57,6 +62,11 @@ public class Host
     {
         var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0) return true;
+        if (paused && new[] { "click", "tap", "swipe", "slide", "type" }.Contains(words[0]))
+        {
+            Say("the game is in the background");
+            return true;
+        }
         switch (words[0])
         {
             case "quit":
@@ -94,8 +104,10 @@ public class Host
             }
             case "pause":
                 Engine.SendToAll("OnApplicationPause", true);
+                paused = true;
                 break;
             case "resume":
+                paused = false;
                 Engine.SendToAll("OnApplicationPause", false);
                 break;
             default:
@@ -113,6 +125,7 @@ public class Host
         var button = Visible<Button>(name).Skip(n - 1).FirstOrDefault();
         if (button == null) { Say("no visible button " + name + (n > 1 ? " " + n : "")); return; }
         if (!button.interactable) { Say(name + " is not interactable"); return; }
+        if (Covered(button.gameObject)) { Say(name + " is covered"); return; }
         Vector2 at = Camera.main.WorldToScreenPoint(button.transform.position);
         Input.SetMouse(at, true, false, true);
         button.onClick.Invoke();
@@ -123,6 +136,7 @@ public class Host
     {
         var area = Visible<HostEventTrigger>("EnemyArea").FirstOrDefault();
         if (area == null) { Say("the enemy is not on the screen"); return; }
+        if (Covered(area.gameObject)) { Say("the enemy is covered"); return; }
         Vector2 at = Camera.main.WorldToScreenPoint(new Vector3(-1.5f, 0f, 0f));
         for (int i = 0; i < count; i++)
         {
@@ -136,6 +150,7 @@ public class Host
     public void Swipe(float x1, float y1, float x2, float y2)
     {
         var area = Engine.AllObjects().Select(g => g.GetComponent<HostEventTrigger>()).FirstOrDefault(t => t != null);
+        if (area != null && Covered(area.gameObject)) { Say("the enemy is covered"); return; }
         Vector2 from = Camera.main.WorldToScreenPoint(new Vector3(x1, y1, 0));
         Vector2 to = Camera.main.WorldToScreenPoint(new Vector3(x2, y2, 0));
         const int steps = 9;
@@ -173,6 +188,17 @@ public class Host
         }
         foreach (var r in Engine.Roots) Walk(r);
         return list;
+    }
+
+    /// <summary>
+    /// Under a shown image that takes the touch, drawn later: a locked skill's image_unlock over the
+    /// buttons of its row, the tutorial's image_lock over the whole screen.
+    /// </summary>
+    private static bool Covered(GameObject g)
+    {
+        var all = VisibleObjects().ToList();
+        return all.Skip(all.IndexOf(g) + 1).Any(c => c.name == "image_lock"
+            || (c.name == "image_unlock" && g.transform.parent == c.transform.parent));
     }
 
     public static IEnumerable<T> Visible<T>(string name) where T : Component =>

@@ -243,6 +243,8 @@ public partial class JobTests
             game.Run("click ImageSkill", "wait 0.3");
             var rows = SkillManager.Instance.script_skill_list;
             Assert.True(rows[1].image_unlock.gameObject.activeSelf);
+            game.Run("click button_levelup 2");
+            Assert.Equal(0, SkillManager.Instance.GetLevel(1));
             game.Run("click button_levelup");
             Assert.Equal(2, SkillManager.Instance.GetLevel(0));
             Assert.Equal("点击：2", PlayManager.Instance.text_tap.text);

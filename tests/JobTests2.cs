@@ -206,6 +206,11 @@ public partial class JobTests
             game.Run("click button_ok", "wait 30");
             Assert.Equal(20, DataManager.Instance.GetDia());
             Assert.True(DataManager.Instance.GetGold() >= 300);
+
+            game.Run("pause");
+            game.Sql("update Main set LASTTIME = '" + DateTime.Now.AddSeconds(-125).ToString("yyyy/MM/dd HH:mm:ss") + "'");
+            game.Run("wait 5", "resume", "wait 0.5");
+            Assert.Equal("× 10", game.Find<ScriptLogin>("Login(Clone)").text_gold.text);
         }
     }
 }

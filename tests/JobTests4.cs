@@ -13,6 +13,8 @@ public partial class JobTests
             var tutorial = Object.FindObjectOfType<ScriptTutorial>();
             Assert.NotNull(tutorial);
             game.Wait(8f);
+            game.Run("tap 5");
+            Assert.Equal(30, EnemyManager.Instance.GetHp());
             int step = 0;
             for (int i = 0; i < 3000 && tutorial != null; i++)
             {
