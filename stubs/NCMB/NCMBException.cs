@@ -5,10 +5,6 @@ namespace NCMB
 {
     public class NCMBException : Exception
     {
-        public NCMBException() : base("NCMB error")
-        {
-        }
-
         public NCMBException(string message) : base(message)
         {
         }

@@ -14,11 +14,6 @@ namespace NCMB
             this.className = className;
         }
 
-        public string ClassName
-        {
-            get { return className; }
-        }
-
         // Null when the record has not been saved yet (or the id was not set).
         public string ObjectId { get; set; }
 
@@ -34,16 +29,6 @@ namespace NCMB
             {
                 fields[key] = value;
             }
-        }
-
-        public bool ContainsKey(string key)
-        {
-            return fields.ContainsKey(key);
-        }
-
-        public ICollection<string> Keys
-        {
-            get { return fields.Keys; }
         }
 
         // Without ObjectId a new record is created and its id set on this object; with one, the
@@ -75,16 +60,8 @@ namespace NCMB
                 {
                     ObjectId = newId;
                 }
-                if (callback != null)
-                {
-                    callback(error);
-                }
+                callback(error);
             });
-        }
-
-        public void SaveAsync()
-        {
-            SaveAsync(null);
         }
 
         // Used by queries to hand back a copy of a stored record.

@@ -1,5 +1,4 @@
 // Stand-in for the NCMB SDK's NCMBQuery<T>: filters, sorts, limits and counts the records of the local store (NCMBStore).
-using System;
 using System.Collections.Generic;
 
 namespace NCMB
@@ -13,12 +12,6 @@ namespace NCMB
         public NCMBQuery(string className)
         {
             this.className = className;
-            Limit = 0;
-        }
-
-        public string ClassName
-        {
-            get { return className; }
         }
 
         // Most records FindAsync hands back; 0 or less: no limit.
@@ -36,10 +29,9 @@ namespace NCMB
             return this;
         }
 
-        // Replaces the sort order with this one key (largest first).
+        // The first sort key (largest first).
         public NCMBQuery<T> OrderByDescending(string key)
         {
-            descendingKeys.Clear();
             descendingKeys.Add(key);
             return this;
         }
@@ -73,10 +65,7 @@ namespace NCMB
 
             UnityEngine.Engine.NextFrame(() =>
             {
-                if (callback != null)
-                {
-                    callback(result, error);
-                }
+                callback(result, error);
             });
         }
 
@@ -96,20 +85,13 @@ namespace NCMB
 
             UnityEngine.Engine.NextFrame(() =>
             {
-                if (callback != null)
-                {
-                    callback(count, error);
-                }
+                callback(count, error);
             });
         }
 
         private T Make()
         {
-            if (typeof(T) == typeof(NCMBObject))
-            {
-                return (T)new NCMBObject(className);
-            }
-            return (T)Activator.CreateInstance(typeof(T), new object[] { className });
+            return (T)new NCMBObject(className);
         }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for the NCMB backend itself: the records of each class, in memory and, when NCMB_STORE names a file, in that JSON file.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -102,11 +101,11 @@ namespace NCMB
                     string k = key;
                     if (ordered == null)
                     {
-                        ordered = query.OrderByDescending(r => Get(r, k), ValueComparer.Instance);
+                        ordered = query.OrderByDescending(r => Number(r, k));
                     }
                     else
                     {
-                        ordered = ordered.ThenByDescending(r => Get(r, k), ValueComparer.Instance);
+                        ordered = ordered.ThenByDescending(r => Number(r, k));
                     }
                 }
                 if (ordered != null)
@@ -133,81 +132,14 @@ namespace NCMB
         //-----------------------------------------------------------------------------------
 
         // Values are kept as they come back from JSON, so the memory and the file agree: whole
-        // numbers as long, other numbers as double, strings, bools and null as they are.
+        // numbers as long, strings and null as they are.
         public static object Normalize(object value)
         {
-            if (value == null || value is string || value is bool || value is long)
+            if (value is int)
             {
-                return value;
+                return (long)(int)value;
             }
-            if (value is int || value is short || value is byte || value is sbyte || value is ushort || value is uint)
-            {
-                return Convert.ToInt64(value, CultureInfo.InvariantCulture);
-            }
-            if (value is ulong)
-            {
-                ulong u = (ulong)value;
-                return u <= long.MaxValue ? (object)(long)u : (object)(double)u;
-            }
-            if (value is decimal)
-            {
-                decimal d = (decimal)value;
-                if (decimal.Truncate(d) == d && d >= long.MinValue && d <= long.MaxValue)
-                {
-                    return (long)d;
-                }
-                return (double)d;
-            }
-            if (value is float || value is double)
-            {
-                double d = Convert.ToDouble(value, CultureInfo.InvariantCulture);
-                if (Math.Truncate(d) == d && d >= -9.2e18 && d <= 9.2e18)
-                {
-                    return (long)d;
-                }
-                return d;
-            }
-            if (value is Enum)
-            {
-                return Convert.ToInt64(value, CultureInfo.InvariantCulture);
-            }
-            if (value is DateTime)
-            {
-                return ((DateTime)value).ToString("o", CultureInfo.InvariantCulture);
-            }
-            if (value is System.Collections.IDictionary)
-            {
-                Dictionary<string, object> map = new Dictionary<string, object>();
-                foreach (System.Collections.DictionaryEntry entry in (System.Collections.IDictionary)value)
-                {
-                    map[Convert.ToString(entry.Key, CultureInfo.InvariantCulture)] = Normalize(entry.Value);
-                }
-                return map;
-            }
-            if (value is System.Collections.IEnumerable)
-            {
-                List<object> list = new List<object>();
-                foreach (object item in (System.Collections.IEnumerable)value)
-                {
-                    list.Add(Normalize(item));
-                }
-                return list;
-            }
-            return Convert.ToString(value, CultureInfo.InvariantCulture);
-        }
-
-        private static bool IsNumber(object value)
-        {
-            return value is long || value is double;
-        }
-
-        private static int CompareNumbers(object a, object b)
-        {
-            if (a is long && b is long)
-            {
-                return ((long)a).CompareTo((long)b);
-            }
-            return Convert.ToDouble(a, CultureInfo.InvariantCulture).CompareTo(Convert.ToDouble(b, CultureInfo.InvariantCulture));
+            return value;
         }
 
         private static object Get(Record record, string key)
@@ -216,67 +148,22 @@ namespace NCMB
             return record.Fields.TryGetValue(key, out value) ? value : null;
         }
 
+        // Keys are compared as whole numbers (a missing one as null, below every number).
+        private static long? Number(Record record, string key)
+        {
+            return (long?)Get(record, key);
+        }
+
         private static bool Matches(Record record, Condition condition)
         {
-            object value = Get(record, condition.Key);
             switch (condition.Op)
             {
                 case Operator.Equal:
-                    return SameValue(value, condition.Value);
+                    return Equals(Get(record, condition.Key), condition.Value);
                 case Operator.Greater:
-                    if (IsNumber(value) && IsNumber(condition.Value))
-                    {
-                        return CompareNumbers(value, condition.Value) > 0;
-                    }
-                    if (value is string && condition.Value is string)
-                    {
-                        return string.CompareOrdinal((string)value, (string)condition.Value) > 0;
-                    }
-                    return false;
+                    return Number(record, condition.Key) > (long)condition.Value;
             }
             return false;
-        }
-
-        private static bool SameValue(object a, object b)
-        {
-            if (a == null || b == null)
-            {
-                return a == null && b == null;
-            }
-            if (IsNumber(a) && IsNumber(b))
-            {
-                return CompareNumbers(a, b) == 0;
-            }
-            return a.Equals(b);
-        }
-
-        // Order of values for sorting: missing/null < bool < number < string < anything else.
-        private class ValueComparer : IComparer<object>
-        {
-            public static readonly ValueComparer Instance = new ValueComparer();
-
-            private static int Rank(object value)
-            {
-                if (value == null) return 0;
-                if (value is bool) return 1;
-                if (IsNumber(value)) return 2;
-                if (value is string) return 3;
-                return 4;
-            }
-
-            public int Compare(object a, object b)
-            {
-                int ra = Rank(a);
-                int rb = Rank(b);
-                if (ra != rb) return ra.CompareTo(rb);
-                switch (ra)
-                {
-                    case 1: return ((bool)a).CompareTo((bool)b);
-                    case 2: return CompareNumbers(a, b);
-                    case 3: return string.CompareOrdinal((string)a, (string)b);
-                }
-                return 0;
-            }
         }
 
         private static void Merge(Record record, Dictionary<string, object> fields)
@@ -451,30 +338,7 @@ namespace NCMB
                 case JsonValueKind.String:
                     return element.GetString();
                 case JsonValueKind.Number:
-                    long l;
-                    if (element.TryGetInt64(out l))
-                    {
-                        return l;
-                    }
-                    return element.GetDouble();
-                case JsonValueKind.True:
-                    return true;
-                case JsonValueKind.False:
-                    return false;
-                case JsonValueKind.Array:
-                    List<object> list = new List<object>();
-                    foreach (JsonElement item in element.EnumerateArray())
-                    {
-                        list.Add(FromJson(item));
-                    }
-                    return list;
-                case JsonValueKind.Object:
-                    Dictionary<string, object> map = new Dictionary<string, object>();
-                    foreach (JsonProperty property in element.EnumerateObject())
-                    {
-                        map[property.Name] = FromJson(property.Value);
-                    }
-                    return map;
+                    return element.GetInt64();
             }
             return null;
         }
@@ -518,56 +382,17 @@ namespace NCMB
 
         private static void WriteValue(Utf8JsonWriter writer, object value)
         {
-            if (value == null)
-            {
-                writer.WriteNullValue();
-            }
-            else if (value is string)
+            if (value is string)
             {
                 writer.WriteStringValue((string)value);
-            }
-            else if (value is bool)
-            {
-                writer.WriteBooleanValue((bool)value);
             }
             else if (value is long)
             {
                 writer.WriteNumberValue((long)value);
             }
-            else if (value is double)
-            {
-                double d = (double)value;
-                if (double.IsNaN(d) || double.IsInfinity(d))
-                {
-                    writer.WriteNullValue();
-                }
-                else
-                {
-                    writer.WriteNumberValue(d);
-                }
-            }
-            else if (value is Dictionary<string, object>)
-            {
-                writer.WriteStartObject();
-                foreach (KeyValuePair<string, object> pair in (Dictionary<string, object>)value)
-                {
-                    writer.WritePropertyName(pair.Key);
-                    WriteValue(writer, pair.Value);
-                }
-                writer.WriteEndObject();
-            }
-            else if (value is List<object>)
-            {
-                writer.WriteStartArray();
-                foreach (object item in (List<object>)value)
-                {
-                    WriteValue(writer, item);
-                }
-                writer.WriteEndArray();
-            }
             else
             {
-                writer.WriteStringValue(Convert.ToString(value, CultureInfo.InvariantCulture));
+                writer.WriteNullValue();
             }
         }
     }
