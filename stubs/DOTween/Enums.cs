@@ -4,25 +4,17 @@ namespace DG.Tweening
     // Every ease is played back as linear; the names only keep the game's calls compiling.
     public enum Ease
     {
-        Unset,
         Linear,
-        InSine, OutSine, InOutSine,
-        InQuad, OutQuad, InOutQuad,
-        InCubic, OutCubic, InOutCubic,
-        InQuart, OutQuart, InOutQuart,
-        InQuint, OutQuint, InOutQuint,
-        InExpo, OutExpo, InOutExpo,
-        InCirc, OutCirc, InOutCirc,
-        InElastic, OutElastic, InOutElastic,
-        InBack, OutBack, InOutBack,
-        InBounce, OutBounce, InOutBounce
+        InQuad,
+        InOutCubic,
+        InQuart,
+        InBack, OutBack, InOutBack
     }
 
     public enum LoopType
     {
         Restart,
-        Yoyo,
-        Incremental
+        Yoyo
     }
 
     public enum PathType
@@ -33,17 +25,12 @@ namespace DG.Tweening
 
     public enum PathMode
     {
-        Ignore,
-        Full3D,
-        TopDown2D,
-        Sidescroller2D
+        Full3D
     }
 
     public enum RotateMode
     {
         Fast,
-        FastBeyond360,
-        WorldAxisAdd,
-        LocalAxisAdd
+        FastBeyond360
     }
 }

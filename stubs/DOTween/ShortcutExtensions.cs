@@ -141,7 +141,7 @@ namespace DG.Tweening
         /// <summary>
         /// Random x/y offsets of up to strength around the start position, a new direction about
         /// vibrato times a second, shrinking to nothing if fadeOut. Ends exactly at the start.
-        /// randomness is ignored; the direction is fully random.
+        /// randomness and snapping are ignored; the direction is fully random.
         /// </summary>
         public static Tweener DOShakePosition(this Transform transform, float duration, float strength = 1f,
             int vibrato = 10, float randomness = 90f, bool snapping = false, bool fadeOut = true)
@@ -172,11 +172,6 @@ namespace DG.Tweening
                     Vector3 v = start;
                     v.x += dirX * size;
                     v.y += dirY * size;
-                    if (snapping)
-                    {
-                        v.x = (float)Math.Round(v.x);
-                        v.y = (float)Math.Round(v.y);
-                    }
                     transform.position = v;
                 };
             });

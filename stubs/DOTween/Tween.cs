@@ -12,8 +12,7 @@ namespace DG.Tweening
     /// <summary>
     /// A running animation. It waits for its delay, then reads its start value (through the
     /// starter, which returns the function that applies progress p), then plays its loops.
-    /// Progress p is 0 at the start value and 1 at the end value; Incremental loops pass
-    /// p greater than 1.
+    /// Progress p is 0 at the start value and 1 at the end value.
     /// </summary>
     public class Tween
     {
@@ -26,7 +25,6 @@ namespace DG.Tweening
         internal LoopType loopType = LoopType.Restart;
         internal bool isRelative;
         internal bool ignoreTimeScale;
-        internal Ease ease = Ease.OutQuad;
         internal TweenCallback onComplete;
         internal TweenCallback onFinish;   // DOVirtual.DelayedCall's own callback, run before onComplete
         internal bool alive = true;
@@ -45,21 +43,10 @@ namespace DG.Tweening
             TweenManager.Add(this);
         }
 
-        /// <summary>Stops the tween. With complete = true it jumps to its end and fires OnComplete.</summary>
-        public void Kill(bool complete = false)
+        /// <summary>Stops the tween.</summary>
+        public void Kill()
         {
-            if (!alive)
-            {
-                return;
-            }
-            if (complete && !TargetDestroyed())
-            {
-                Finish();
-            }
-            else
-            {
-                alive = false;
-            }
+            alive = false;
         }
 
         private bool TargetDestroyed()
@@ -116,19 +103,11 @@ namespace DG.Tweening
             {
                 p = 1f - p;
             }
-            else if (loopType == LoopType.Incremental)
-            {
-                p += index;
-            }
             apply(p);
         }
 
         private void Finish()
         {
-            if (!started)
-            {
-                Start();
-            }
             Evaluate(loops > 0 ? loops - 1 : 0, duration);
             alive = false;
             if (onFinish != null)

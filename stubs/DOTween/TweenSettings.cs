@@ -3,17 +3,16 @@ namespace DG.Tweening
 {
     public static class TweenSettingsExtensions
     {
-        // Stored only; every tween plays linearly.
+        // Ignored; every tween plays linearly.
         public static T SetEase<T>(this T t, Ease ease) where T : Tween
         {
-            t.ease = ease;
             return t;
         }
 
         /// <summary>loops cycles in all, -1 = forever (never completes).</summary>
         public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tween
         {
-            t.loops = loops == 0 ? 1 : (loops < 0 ? -1 : loops);
+            t.loops = loops;
             t.loopType = loopType;
             return t;
         }
