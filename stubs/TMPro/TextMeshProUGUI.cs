@@ -21,7 +21,6 @@ namespace TMPro
 
         public float fontSize
         {
-            get { return m_fontSize; }
             set { m_fontSize = value; }
         }
     }

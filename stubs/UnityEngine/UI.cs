@@ -8,7 +8,6 @@ using System.Reflection;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     /// <summary>A call set in the editor: target object, method name and an optional fixed argument.</summary>
     public sealed class PersistentCall
@@ -22,15 +21,11 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         [SerializeField] internal List<PersistentCall> calls = new List<PersistentCall>();
-        [NonSerialized] internal List<Delegate> listeners = new List<Delegate>();
 
         public void AddPersistentListener(Object target, string methodName) =>
             calls.Add(new PersistentCall { target = target, methodName = methodName });
         public void AddPersistentListener(Object target, string methodName, object argument) =>
             calls.Add(new PersistentCall { target = target, methodName = methodName, hasArgument = true, argument = argument });
-        public int GetPersistentEventCount() => calls.Count;
-        public Object GetPersistentTarget(int index) => calls[index].target;
-        public string GetPersistentMethodName(int index) => calls[index].methodName;
 
         internal UnityEventBase CloneRemapped(Func<object, object> remap)
         {
@@ -40,44 +35,22 @@ namespace UnityEngine.Events
             return copy;
         }
 
-        protected void InvokeAll(object[] dynamicArgs)
+        // Calls each method by name: with the fixed argument, or without arguments.
+        protected void InvokeAll()
         {
             foreach (var call in calls.ToArray())
             {
                 if (call.target == null) continue;
-                var candidates = call.target.GetType()
+                int count = call.hasArgument ? 1 : 0;
+                var method = call.target.GetType()
                     .GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .Where(m => m.Name == call.methodName && m.GetParameters().Length <= 1)
-                    .ToList();
-                MethodInfo method;
-                object[] args;
-                if (call.hasArgument)
-                {
-                    method = candidates.FirstOrDefault(m => m.GetParameters().Length == 1);
-                    args = new[] { call.argument };
-                }
-                else if (dynamicArgs.Length == 1 && candidates.Any(m => m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsInstanceOfType(dynamicArgs[0])))
-                {
-                    method = candidates.First(m => m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsInstanceOfType(dynamicArgs[0]));
-                    args = dynamicArgs;
-                }
-                else
-                {
-                    method = candidates.FirstOrDefault(m => m.GetParameters().Length == 0)
-                          ?? candidates.FirstOrDefault(m => m.GetParameters()[0].HasDefaultValue);
-                    args = method != null && method.GetParameters().Length == 1 ? new[] { method.GetParameters()[0].DefaultValue } : null;
-                }
+                    .FirstOrDefault(m => m.Name == call.methodName && m.GetParameters().Length == count);
                 if (method == null)
                 {
                     Engine.Print("[error] no method " + call.methodName + " on " + call.target);
                     continue;
                 }
-                try { method.Invoke(call.target, args); }
-                catch (Exception e) { Engine.Fail(e); }
-            }
-            foreach (var d in listeners.ToArray())
-            {
-                try { d.DynamicInvoke(dynamicArgs); }
+                try { method.Invoke(call.target, call.hasArgument ? new[] { call.argument } : null); }
                 catch (Exception e) { Engine.Fail(e); }
             }
         }
@@ -85,16 +58,12 @@ namespace UnityEngine.Events
 
     public class UnityEvent : UnityEventBase
     {
-        public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
-        public void Invoke() => InvokeAll(new object[0]);
+        public void Invoke() => InvokeAll();
     }
 
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-        public void Invoke(T0 arg0) => InvokeAll(new object[] { arg0 });
+        public void Invoke(T0 arg0) => InvokeAll();
     }
 }
 
@@ -120,7 +89,6 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         [SerializeField] private string m_Text = string.Empty;
-        public int fontSize = 14;
         public virtual string text { get => m_Text; set => m_Text = value ?? string.Empty; }
     }
 
@@ -133,7 +101,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] private bool m_Interactable = true;
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
-        public Image image => GetComponent<Image>();
     }
 
     public class Button : Selectable
@@ -146,7 +113,6 @@ namespace UnityEngine.UI
     {
         public class SliderEvent : UnityEvent<float> { }
         public SliderEvent onValueChanged = new SliderEvent();
-        public float minValue;
         public float maxValue = 1f;
         public bool wholeNumbers;
         [SerializeField] private float m_Value;
@@ -156,7 +122,7 @@ namespace UnityEngine.UI
             get => m_Value;
             set
             {
-                float v = Mathf.Clamp(value, minValue, maxValue);
+                float v = Mathf.Clamp(value, 0f, maxValue);
                 if (wholeNumbers) v = (float)Math.Round(v);
                 if (v == m_Value) return;
                 m_Value = v;
@@ -185,7 +151,6 @@ namespace UnityEngine.UI
 
     public class ScrollRect : Behaviour
     {
-        public RectTransform content;
         public float verticalNormalizedPosition = 1f;
     }
 }
