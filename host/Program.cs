@@ -114,7 +114,7 @@ public class Host
         if (button == null) { Say("no visible button " + name + (n > 1 ? " " + n : "")); return; }
         if (!button.interactable) { Say(name + " is not interactable"); return; }
         Vector2 at = Camera.main.WorldToScreenPoint(button.transform.position);
-        Input.SetMouse(at, true, false, true);
+        Input.SetMouse(at, true, true);
         button.onClick.Invoke();
         Frame();
     }
@@ -126,7 +126,7 @@ public class Host
         Vector2 at = Camera.main.WorldToScreenPoint(new Vector3(-1.5f, 0f, 0f));
         for (int i = 0; i < count; i++)
         {
-            Input.SetMouse(at, true, false, true);
+            Input.SetMouse(at, true, true);
             area.onClick.Invoke();
             Frame();
         }
@@ -139,13 +139,11 @@ public class Host
         Vector2 from = Camera.main.WorldToScreenPoint(new Vector3(x1, y1, 0));
         Vector2 to = Camera.main.WorldToScreenPoint(new Vector3(x2, y2, 0));
         const int steps = 9;
-        Vector2 last = from;
         for (int i = 0; i <= steps; i++)
         {
             Vector2 pos = Vector2.Lerp(from, to, (float)i / steps);
             var phase = i == 0 ? TouchPhase.Began : (i == steps ? TouchPhase.Ended : TouchPhase.Moved);
-            Input.SetTouches(new Touch { fingerId = 0, position = pos, deltaPosition = pos - last, phase = phase });
-            last = pos;
+            Input.SetTouches(new Touch { position = pos, phase = phase });
             if (area != null) area.onDrag.Invoke();
             Frame();
         }

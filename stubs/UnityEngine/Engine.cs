@@ -14,8 +14,6 @@ namespace UnityEngine
         // ---- output ----------------------------------------------------------------------
         /// <summary>Every line printed by the game (Debug), the sounds and the stand-ins, in order.</summary>
         public static readonly List<string> Log = new List<string>();
-        /// <summary>Exceptions thrown by game code inside messages, coroutines and events (logged, as Unity does).</summary>
-        public static readonly List<Exception> Exceptions = new List<Exception>();
         /// <summary>When set, printed lines also go to the console as they come.</summary>
         public static bool Echo;
 
@@ -25,10 +23,10 @@ namespace UnityEngine
             if (Echo) Console.WriteLine(line);
         }
 
+        /// <summary>Logs an exception thrown by game code inside a message, coroutine or event, as Unity does.</summary>
         internal static void Fail(Exception e)
         {
             if (e is TargetInvocationException tie && tie.InnerException != null) e = tie.InnerException;
-            Exceptions.Add(e);
             Print("[exception] " + e.GetType().Name + ": " + e.Message + " " + FirstFrame(e));
         }
 
@@ -294,7 +292,6 @@ namespace UnityEngine
                 {
                     if (f.IsNotSerialized || f.IsInitOnly) continue;
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
-                    if (typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                     f.SetValue(to, Remap(f.GetValue(from), map));
                 }
             }
@@ -314,10 +311,6 @@ namespace UnityEngine
                     return copy;
                 case UnityEventBase ev:
                     return ev.CloneRemapped(x => Remap(x, map));
-                case IList list when value.GetType().IsGenericType:
-                    var newList = (IList)Activator.CreateInstance(value.GetType());
-                    foreach (var item in list) newList.Add(Remap(item, map));
-                    return newList;
                 default:
                     return value;
             }
@@ -367,12 +360,9 @@ namespace UnityEngine
         {
             public MonoBehaviour owner;
             public IEnumerator root;
-            public readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
             public float wakeTime;
             public int lastFrame;
-            public Coroutine waitingOn;
             public bool done;
-            public Coroutine handle;
         }
 
         private static List<Routine> routines = new List<Routine>();
@@ -386,17 +376,15 @@ namespace UnityEngine
                 return null;
             }
             var r = new Routine { owner = owner, root = routine };
-            r.handle = new Coroutine { routine = r };
-            r.stack.Push(routine);
             routines.Add(r);
             Advance(r);
-            return r.handle;
+            return new Coroutine();
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine, Coroutine handle, bool all = false)
+        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             foreach (var r in routines)
-                if (r.owner == owner && (all || (routine != null && r.root == routine) || (handle != null && r.handle == handle)))
+                if (r.owner == owner && r.root == routine)
                     r.done = true;
         }
 
@@ -404,42 +392,19 @@ namespace UnityEngine
         {
             r.lastFrame = Time.frameCount;
             r.wakeTime = 0;
-            r.waitingOn = null;
-            while (!r.done)
+            bool moved;
+            try
             {
-                var top = r.stack.Peek();
-                bool moved;
-                try
-                {
-                    moved = top.MoveNext();
-                }
-                catch (Exception e)
-                {
-                    Fail(e);
-                    r.done = true;
-                    return;
-                }
-                if (!moved)
-                {
-                    r.stack.Pop();
-                    if (r.stack.Count == 0) r.done = true;
-                    continue;
-                }
-                switch (top.Current)
-                {
-                    case IEnumerator nested:
-                        r.stack.Push(nested);
-                        continue;
-                    case WaitForSeconds wait:
-                        r.wakeTime = Time.time + wait.seconds;
-                        return;
-                    case Coroutine other:
-                        r.waitingOn = other;
-                        return;
-                    default:
-                        return;
-                }
+                moved = r.root.MoveNext();
             }
+            catch (Exception e)
+            {
+                Fail(e);
+                r.done = true;
+                return;
+            }
+            if (!moved) r.done = true;
+            else if (r.root.Current is WaitForSeconds wait) r.wakeTime = Time.time + wait.seconds;
         }
 
         private static void RunCoroutines()
@@ -449,7 +414,6 @@ namespace UnityEngine
                 if (r.done) continue;
                 if (r.owner.engineDestroyed || !r.owner.gameObject.activeInHierarchy) { r.done = true; continue; }
                 if (r.lastFrame == Time.frameCount) continue;
-                if (r.waitingOn != null && !r.waitingOn.routine.done) continue;
                 if (Time.time < r.wakeTime) continue;
                 Advance(r);
             }
@@ -465,15 +429,12 @@ namespace UnityEngine
         public static void RegisterScene(string name, Action builder) => scenes[name] = builder;
         public static void RegisterPrefab(string path, Func<GameObject> builder) => prefabBuilders[path] = builder;
 
-        /// <summary>The template for a prefab path: the registered one, or a blank effect object under Prefab/.</summary>
+        /// <summary>The template for a prefab path: the registered one, or a blank effect object.</summary>
         internal static GameObject Template(string path)
         {
             if (templates.TryGetValue(path, out var t)) return t;
             if (!prefabBuilders.TryGetValue(path, out var builder))
-            {
-                if (!path.StartsWith("Prefab/")) return null;
                 builder = () => new GameObject(path.Substring(path.LastIndexOf('/') + 1));
-            }
             templateDepth++;
             try { t = builder(); }
             finally { templateDepth--; }
@@ -505,8 +466,7 @@ namespace UnityEngine
         public static void Step(float dt)
         {
             Time.frameCount++;
-            Time.unscaledDeltaTime = dt;
-            Time.deltaTime = dt * Time.timeScale;
+            Time.deltaTime = dt;
             Time.time += Time.deltaTime;
             Time.unscaledTime += dt;
 
@@ -526,7 +486,6 @@ namespace UnityEngine
                     loads.Remove(op);
                     LoadScene(op.sceneName);
                     op.progressValue = 1f;
-                    op.done = true;
                 }
             }
 
@@ -616,7 +575,6 @@ namespace UnityEngine
             Resources.ClearCache();
             Resetting?.Invoke();
             Log.Clear();
-            Exceptions.Clear();
         }
     }
 }

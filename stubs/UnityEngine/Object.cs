@@ -6,8 +6,6 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
 
     public class Object
     {
@@ -35,7 +33,6 @@ namespace UnityEngine
         public static Object FindObjectOfType(Type type) => Engine.FindObjectOfType(type);
         public static T FindObjectOfType<T>() where T : Object => (T)Engine.FindObjectOfType(typeof(T));
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Engine.Clone(original, parent);
     }
 
@@ -48,7 +45,6 @@ namespace UnityEngine
         internal bool keepOnLoad;
         private string tagName = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
 
         internal GameObject(string name, bool addToWorld)
@@ -103,17 +99,6 @@ namespace UnityEngine
             foreach (var c in components) if (c is T t && !c.engineDestroyed) list.Add(t);
             return list.ToArray();
         }
-        public T GetComponentInChildren<T>()
-        {
-            var own = GetComponent<T>();
-            if (own != null) return own;
-            foreach (var child in rect.children)
-            {
-                var found = child.gameObject.GetComponentInChildren<T>();
-                if (found != null) return found;
-            }
-            return default(T);
-        }
 
         public void SendMessage(string methodName, object value)
         {
@@ -132,12 +117,10 @@ namespace UnityEngine
         public GameObject gameObject => attachedObject;
         public Transform transform => attachedObject.rect;
         public override string name { get => attachedObject.name; set => attachedObject.name = value; }
-        public string tag { get => attachedObject.tag; set => attachedObject.tag = value; }
+        public string tag { set => attachedObject.tag = value; }
 
         public T GetComponent<T>() => attachedObject.GetComponent<T>();
-        public Component GetComponent(Type type) => attachedObject.GetComponent(type);
         public T[] GetComponents<T>() => attachedObject.GetComponents<T>();
-        public T GetComponentInChildren<T>() => attachedObject.GetComponentInChildren<T>();
     }
 
     public class Behaviour : Component
@@ -154,7 +137,6 @@ namespace UnityEngine
                 if (this is MonoBehaviour mb) Engine.EnabledChanged(mb);
             }
         }
-        public bool isActiveAndEnabled => m_Enabled && attachedObject != null && attachedObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -165,12 +147,10 @@ namespace UnityEngine
         [NonSerialized] internal bool engineEnabledSent;
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutine(this, routine, null);
-        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(this, null, routine);
-        public void StopAllCoroutines() => Engine.StopCoroutine(this, null, null, true);
+        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutine(this, routine);
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [NonSerialized] internal Transform parentTransform;
         [NonSerialized] internal readonly List<Transform> children = new List<Transform>();
@@ -178,7 +158,7 @@ namespace UnityEngine
         [NonSerialized] internal Vector3 localScaleValue = Vector3.one;
         [NonSerialized] internal Vector3 localEuler;
 
-        public Transform parent { get => parentTransform; set => SetParent(value, true); }
+        public Transform parent => parentTransform;
         public Transform root => parentTransform == null ? this : parentTransform.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
@@ -191,16 +171,14 @@ namespace UnityEngine
         }
         public Vector3 localScale { get => localScaleValue; set => localScaleValue = value; }
         public Vector3 lossyScale => parentTransform == null ? localScaleValue : Vector3.Scale(parentTransform.lossyScale, localScaleValue);
-        public Vector3 localEulerAngles { get => localEuler; set => localEuler = value; }
         public Vector3 eulerAngles
         {
             get => parentTransform == null ? localEuler : parentTransform.eulerAngles + localEuler;
             set => localEuler = parentTransform == null ? value : value - parentTransform.eulerAngles;
         }
-        public Quaternion localRotation { get => Quaternion.Euler(localEuler); set => localEuler = value.eulerAngles; }
-        public Quaternion rotation { get => Quaternion.Euler(eulerAngles); set => eulerAngles = value.eulerAngles; }
+        public Quaternion localRotation { set => localEuler = value.eulerAngles; }
+        public Quaternion rotation { set => eulerAngles = value.eulerAngles; }
 
-        public void SetParent(Transform newParent) => SetParent(newParent, true);
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
             if (newParent == parentTransform) return;
@@ -221,7 +199,6 @@ namespace UnityEngine
         }
 
         private List<Transform> Siblings => parentTransform != null ? parentTransform.children : null;
-        public int GetSiblingIndex() { var s = Siblings; return s == null ? Engine.roots.IndexOf(gameObject) : s.IndexOf(this); }
         public void SetSiblingIndex(int index)
         {
             var s = Siblings;
@@ -232,31 +209,21 @@ namespace UnityEngine
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() { var s = Siblings; if (s != null) SetSiblingIndex(s.Count); }
 
-        public Transform Find(string path)
+        public Transform Find(string name)
         {
-            Transform current = this;
-            foreach (var part in path.Split('/'))
-            {
-                Transform next = null;
-                foreach (var c in current.children) if (c.name == part && !c.engineDestroyed) { next = c; break; }
-                if (next == null) return null;
-                current = next;
-            }
-            return current;
+            foreach (var c in children) if (c.name == name && !c.engineDestroyed) return c;
+            return null;
         }
 
         public void Rotate(Vector3 euler) => localEuler = localEuler + euler;
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
-            float signed = axis.z < 0 ? -angle : angle;
-            float rad = signed * Mathf.Deg2Rad;
+            float rad = angle * Mathf.Deg2Rad;
             Vector3 p = position;
             float dx = p.x - point.x, dy = p.y - point.y;
             position = new Vector3(point.x + dx * Mathf.Cos(rad) - dy * Mathf.Sin(rad), point.y + dx * Mathf.Sin(rad) + dy * Mathf.Cos(rad), p.z);
-            localEuler = localEuler + new Vector3(0, 0, signed);
+            localEuler = localEuler + new Vector3(0, 0, angle);
         }
-
-        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
     }
 
     /// <summary>Every GameObject's transform; sizeDelta is the UI size in pixels.</summary>
@@ -265,7 +232,6 @@ namespace UnityEngine
         [NonSerialized] internal Vector2 size = new Vector2(100, 100);
 
         public Vector2 sizeDelta { get => size; set => size = value; }
-        public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
     }
 
     public class YieldInstruction { }
@@ -276,8 +242,5 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class Coroutine : YieldInstruction
-    {
-        internal Engine.Routine routine;
-    }
+    public sealed class Coroutine : YieldInstruction { }
 }

@@ -10,28 +10,22 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float realtimeSinceStartup => unscaledTime;
-        public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
 
         internal static void Reset()
         {
-            deltaTime = unscaledDeltaTime = time = unscaledTime = 0;
-            timeScale = 1f;
+            deltaTime = time = unscaledTime = 0;
             frameCount = 0;
         }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended, Canceled }
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
-        public Vector2 deltaPosition;
         public TouchPhase phase;
     }
 
@@ -39,24 +33,22 @@ namespace UnityEngine
     public static class Input
     {
         private static Touch[] touchList = new Touch[0];
-        private static bool mouseDown, mouseHeld, mouseUp;
+        private static bool mouseDown, mouseUp;
 
         public static int touchCount => touchList.Length;
         public static Touch[] touches => (Touch[])touchList.Clone();
         public static Touch GetTouch(int index) => touchList[index];
         public static Vector3 mousePosition { get; private set; }
         public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
-        public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
         public static bool GetMouseButtonUp(int button) => button == 0 && mouseUp;
 
         /// <summary>Sets the touches seen during the next frame.</summary>
         public static void SetTouches(params Touch[] list) => touchList = list ?? new Touch[0];
         /// <summary>Sets the mouse button state and position seen during the next frame.</summary>
-        public static void SetMouse(Vector2 position, bool down, bool held, bool up)
+        public static void SetMouse(Vector2 position, bool down, bool up)
         {
             mousePosition = position;
             mouseDown = down;
-            mouseHeld = held;
             mouseUp = up;
         }
 
@@ -85,7 +77,7 @@ namespace UnityEngine
         public Vector3 WorldToScreenPoint(Vector3 p) => new Vector3(p.x * PixelsPerUnit + Screen.width / 2f, p.y * PixelsPerUnit + Screen.height / 2f, 0);
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -153,7 +145,6 @@ namespace UnityEngine
             if (path.StartsWith("Prefab/")) return Engine.Template(path);
             string file = Path.Combine(Root, path);
             if (File.Exists(file + ".png")) return Asset(file + ".png");
-            if (File.Exists(file + ".wav")) return Asset(file + ".wav");
             return null;
         }
 
@@ -241,9 +232,7 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public float radius = 0.5f;
-        public Vector2 offset;
-        public bool isTrigger = true;
-        internal Vector2 Center => (Vector2)transform.position + offset;
+        internal Vector2 Center => transform.position;
     }
 
     public static class Physics2D
@@ -262,8 +251,6 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         [SerializeField] private float m_Alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
         public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
     }
 
@@ -271,9 +258,7 @@ namespace UnityEngine
     {
         internal string sceneName;
         internal float progressValue;
-        internal bool done;
         public float progress => progressValue;
-        public bool isDone => done;
         public bool allowSceneActivation { get; set; } = true;
     }
 }
@@ -289,8 +274,6 @@ namespace UnityEngine.SceneManagement
             Engine.loads.Add(op);
             return op;
         }
-
-        public static void LoadScene(string sceneName) => Engine.LoadScene(sceneName);
     }
 }
 
