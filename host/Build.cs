@@ -59,7 +59,7 @@ public static class Build
 
     /// <summary>
     /// Creates a child, named after the field, for every serialized reference field of the script
-    /// that is still null (GameObject, Transform or a UI component), as the scene file would hold one.
+    /// that is still null (a GameObject or a UI component), as the scene file would hold one.
     /// </summary>
     public static T Wire<T>(T script, params string[] skip) where T : Component
     {
@@ -79,13 +79,6 @@ public static class Build
     private static object Child(Type type, string name, Transform parent)
     {
         if (type == typeof(GameObject)) return Make(name, parent);
-        if (type == typeof(Transform) || type == typeof(RectTransform)) return Make(name, parent).transform;
-        if (type == typeof(Button))
-        {
-            var go = Make(name, parent);
-            go.AddComponent<Image>();
-            return go.AddComponent<Button>();
-        }
         if (type == typeof(InputField))
         {
             var go = Make(name, parent);
@@ -100,8 +93,8 @@ public static class Build
             slider.wholeNumbers = true;
             return slider;
         }
-        if (type == typeof(Image) || type == typeof(Text) || type == typeof(CanvasGroup) || type == typeof(Outline)
-            || type == typeof(ScrollRect) || type == typeof(TextMeshProUGUI) || type == typeof(TrailRenderer))
+        if (type == typeof(Image) || type == typeof(Text) || type == typeof(ScrollRect) || type == typeof(TextMeshProUGUI)
+            || type == typeof(TrailRenderer))
             return Make(name, parent).AddComponent(type);
         return null;
     }
