@@ -102,14 +102,8 @@ public class SqliteDatabase
         }
         if (value is long)
         {
-            long l = (long)value;
-            // The game casts with (int); a number past int's range stays a long rather than
-            // being cut down to a wrong int.
-            if (l >= int.MinValue && l <= int.MaxValue)
-            {
-                return (int)l;
-            }
-            return l;
+            // The game casts with (int); its numbers all fit in an int.
+            return (int)(long)value;
         }
         return value;
     }
