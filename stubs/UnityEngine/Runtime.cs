@@ -89,8 +89,9 @@ namespace UnityEngine
         public static void CaptureScreenshot(string filename)
         {
             // Nothing is drawn: a blank 1x1 placeholder PNG stands in for the capture.
-            File.WriteAllBytes(Path.Combine(persistentDataPath, filename), Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAAAAAA6fptVAAAACklEQVR4nGNoAAAAggCBd81ytgAAAABJRU5ErkJggg=="));
-            Engine.Print("[screenshot] " + Path.Combine(persistentDataPath, filename));
+            string path = Path.Combine(persistentDataPath, filename);
+            File.WriteAllBytes(path, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAAAAAA6fptVAAAACklEQVR4nGNoAAAAggCBd81ytgAAAABJRU5ErkJggg=="));
+            Engine.Print("[screenshot] " + path);
         }
     }
 
