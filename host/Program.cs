@@ -136,10 +136,10 @@ public class Host
     {
         var area = Visible<HostEventTrigger>("EnemyArea").FirstOrDefault();
         if (area == null) { Say("the enemy is not on the screen"); return; }
-        if (Covered(area.gameObject)) { Say("the enemy is covered"); return; }
         Vector2 at = Camera.main.WorldToScreenPoint(new Vector3(-1.5f, 0f, 0f));
         for (int i = 0; i < count; i++)
         {
+            if (Covered(area.gameObject)) { Say("the enemy is covered"); return; }
             Input.SetMouse(at, true, true);
             area.onClick.Invoke();
             Frame();
@@ -150,12 +150,12 @@ public class Host
     public void Swipe(float x1, float y1, float x2, float y2)
     {
         var area = Engine.AllObjects().Select(g => g.GetComponent<HostEventTrigger>()).FirstOrDefault(t => t != null);
-        if (area != null && Covered(area.gameObject)) { Say("the enemy is covered"); return; }
         Vector2 from = Camera.main.WorldToScreenPoint(new Vector3(x1, y1, 0));
         Vector2 to = Camera.main.WorldToScreenPoint(new Vector3(x2, y2, 0));
         const int steps = 9;
         for (int i = 0; i <= steps; i++)
         {
+            if (area != null && Covered(area.gameObject)) { Say("the enemy is covered"); break; }
             Vector2 pos = Vector2.Lerp(from, to, (float)i / steps);
             var phase = i == 0 ? TouchPhase.Began : (i == steps ? TouchPhase.Ended : TouchPhase.Moved);
             Input.SetTouches(new Touch { position = pos, phase = phase });

@@ -254,6 +254,7 @@ public static class Scenes
         t.image_chara = Add<Image>("image_chara", t.image_window.transform);
         SetField(t, "uiText", Label(t.image_window.transform, "text_line", ""));
         t.button_page = Button(t.image_window.transform, "button_page", t, "OnPage", null, "▼");
+        t.button_page.gameObject.SetActive(false);
         t.image_name = Add<Image>("image_name", t.transform);
         t.text_name = Add<InputField>("text_name", t.image_name.transform);
         t.text_name.textComponent = Label(t.text_name.transform, "Text", "");

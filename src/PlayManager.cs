@@ -542,7 +542,7 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
 
         SingletonMonoBehaviour<EnemyManager>.Instance.SetData (SingletonMonoBehaviour<DataManager>.Instance.GetFloor ());
         if (first) {
-            decimal hp = decimal.Parse (SingletonMonoBehaviour<DataBaseManager>.Instance.GetString ("ENEMYHP"));
+            decimal hp = decimal.Parse (SingletonMonoBehaviour<DataBaseManager>.Instance.GetString ("ENEMYHP"), System.Globalization.NumberStyles.Float);
             // A saved HP of zero or less keeps the full HP set by SetData. decimal.Parse throws if
             // the stored string is not a number.
             if (hp > 0) {

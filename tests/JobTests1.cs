@@ -63,6 +63,14 @@ public partial class JobTests
             Assert.Equal(2, DataManager.Instance.GetFloor());
             Assert.Equal(100, SkillManager.Instance.GetLevel(0));
         }
+        using (var game = new TestGame(TestGame.Quiet + "; update Main set FLOOR = 2049, BEST_FLOOR = 2049, ENEMYHP = '1'"))
+        {
+            game.Run("tap 1", "wait 1.5");
+            Assert.Contains("e+", (string)game.Sql("select ENEMYHP from Main").Rows[0]["ENEMYHP"]);
+            game.Restart();
+            Assert.False(game.Logged("[exception]"));
+            Assert.StartsWith("boss_", PlayManager.Instance.text_enemy_name.text);
+        }
     }
 
     [Fact]

@@ -12,9 +12,10 @@ public partial class JobTests
         {
             var tutorial = Object.FindObjectOfType<ScriptTutorial>();
             Assert.NotNull(tutorial);
-            game.Wait(8f);
-            game.Run("tap 5");
+            game.Run("wait 3", "click button_page", "wait 5", "tap 5");
             Assert.Equal(30, EnemyManager.Instance.GetHp());
+            game.Wait(2f);
+            Assert.StartsWith("啊啊好烦", TestGame.Get<UnityEngine.UI.Text>(tutorial, "uiText").text);
             int step = 0;
             for (int i = 0; i < 3000 && tutorial != null; i++)
             {
@@ -38,7 +39,11 @@ public partial class JobTests
                             break;
                         case 24: game.Run("click ImageCharaStatus(Clone)"); break;
                         case 29: game.Run("type text_name Alice"); break;
-                        case 4: case 7: case 13: case 32: game.Run("tap 1"); break;
+                        case 4:
+                            game.Run("tap 9");
+                            Assert.True(EnemyManager.Instance.GetHp() >= 25);
+                            break;
+                        case 7: case 13: case 32: game.Run("tap 1"); break;
                     }
                 }
                 game.Wait(0.2f);
