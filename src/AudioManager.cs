@@ -158,7 +158,9 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager> {
 		}
 
 		// The search starts at the round-robin position and skips sources that are still playing.
-		while (_seSourceList [se_source].isPlaying) {
+		// 全部再生中なら一周して戻った再生機に重ねて鳴らす
+		int search = 0;
+		while (_seSourceList [se_source].isPlaying && search++ < SE_SOURCE_NUM) {
 			se_source++;
 			if (se_source >= SE_SOURCE_NUM) {
 				se_source = 0;
@@ -216,7 +218,9 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager> {
 			yield return new WaitForSeconds (delay);
 		}
 
-		while (_voiceSourceList [voice_source].isPlaying) {
+		// 全部再生中なら一周して戻った再生機に重ねて鳴らす
+		int search = 0;
+		while (_voiceSourceList [voice_source].isPlaying && search++ < VOICE_SOURCE_NUM) {
 			voice_source++;
 			if (voice_source >= VOICE_SOURCE_NUM) {
 				voice_source = 0;

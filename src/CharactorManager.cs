@@ -46,6 +46,8 @@ public class CharactorManager : SingletonMonoBehaviour<CharactorManager> {
 
 		max_atk = 5;
 
+		CalcFontSize ();
+
 		dps = 0;
 
 		sprites = Resources.LoadAll<Sprite>("Image/tohodot"); 

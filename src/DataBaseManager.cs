@@ -59,8 +59,8 @@ public class DataBaseManager : SingletonMonoBehaviour<DataBaseManager>
 	public void SetData(string field, System.DateTime val)
 	{
 		// Stored in the same text format that LASTTIME and COOLTIME are written and read with
-		// elsewhere.
-		string sqlQuery = "update Main set " + field + " = '" + val.ToString("yyyy/MM/dd HH:mm:ss") + "'";
+		// elsewhere, whatever the device's locale.
+		string sqlQuery = "update Main set " + field + " = '" + val.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "'";
 		sqlDB.ExecuteQuery (sqlQuery);
 	}
 
@@ -238,7 +238,7 @@ public class DataBaseManager : SingletonMonoBehaviour<DataBaseManager>
 
 	public void SetCoolTime(int no, System.DateTime time)
 	{
-		string sqlQuery = "update Skill set COOLTIME = '" + time.ToString("yyyy/MM/dd HH:mm:ss")
+		string sqlQuery = "update Skill set COOLTIME = '" + time.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)
 							+ "' Where NO = " + no.ToString();
 		sqlDB.ExecuteQuery (sqlQuery);
 	}
@@ -309,7 +309,7 @@ public class DataBaseManager : SingletonMonoBehaviour<DataBaseManager>
 		// データベースに保存
 		string sqlQuery = "update Main set COIN = '" + SingletonMonoBehaviour<DataManager>.Instance.GetGold ().ToString("0")
 						+ "', ENEMYHP = '" + SingletonMonoBehaviour<EnemyManager>.Instance.GetHp ().ToString("0")
-						+ "', LASTTIME = '" + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss")
+						+ "', LASTTIME = '" + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)
 						+ "', PLAYTIME = " + SingletonMonoBehaviour<DataManager>.Instance.GetPlayTime();
 		sqlDB.ExecuteQuery (sqlQuery);
 	}

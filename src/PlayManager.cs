@@ -146,12 +146,12 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
 
 
     private void Awake () {
-        Init ();
-
         if (this != SingletonMonoBehaviour<PlayManager>.Instance) {
             Destroy (this);
             return;
         }
+
+        Init ();
 
         DontDestroyOnLoad (this.gameObject);
     }
@@ -929,7 +929,7 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
         } else {
             float dx = Random.Range (0.9f, 1.1f);
             for (int i = 0; i < 5; i++) {
-                SingletonMonoBehaviour<AudioManager>.Instance.PlaySE ("se_shot", i * 0.1f);
+                SingletonMonoBehaviour<AudioManager>.Instance.PlaySE ("se_shot");
                 GameObject ins = CreateBullet ( new Vector2(), 0);
                 ins.transform.position = new Vector2(-1.2f, 0.5f);
                 

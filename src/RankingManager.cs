@@ -214,7 +214,11 @@ public class RankingManager : MonoBehaviour
             {
                 if (e != null)
                 {
-                    //エラー
+                    //エラー（呼び出し側を待たせないようコールバックは呼ぶ）
+                    if (callback != null)
+                    {
+                        callback.Invoke();
+                    }
                 }
                 else
                 {
@@ -248,7 +252,11 @@ public class RankingManager : MonoBehaviour
             {
                 if (e != null)
                 {
-                    //エラー
+                    //エラー（呼び出し側を待たせないようコールバックは呼ぶ）
+                    if (callback != null)
+                    {
+                        callback.Invoke();
+                    }
                 }
                 else
                 {

@@ -124,8 +124,8 @@ public class ScriptMovie : MonoBehaviour {
 			if (!SingletonMonoBehaviour<AdfuriManager>.Instance.IsMovieReady ()) {
 				return;
 			}
-			Application.OpenURL ("https://account.example/homepage");
-			GetReward ();
+			// 報酬は広告を見終わったコールバック（MovieRewardCallback）で渡す
+			SingletonMonoBehaviour<AdfuriManager>.Instance.playMovieReward ();
 		} else {
 			// For sharing, the post is sent once the panel has slid out; on every tenth floor it
 			// also carries the enemy name.

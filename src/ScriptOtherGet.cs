@@ -15,6 +15,7 @@ public class ScriptOtherGet : MonoBehaviour {
     public Image image_rare;
     public Text text_rare;
     private bool is_new = false;
+    private bool is_close = false;
 
     //---
     public void Start()
@@ -37,6 +38,7 @@ public class ScriptOtherGet : MonoBehaviour {
         transform.DOMove(Vector2.zero, 0.3f);
 
         image_chara.sprite = sprite;
+        is_close = false;
         // Adding the card here changes the count, so count is 1 exactly when this was the first
         // copy.
         ScriptOther data = SingletonMonoBehaviour<EnemyManager>.Instance.AddEnemy(sprite.name);
@@ -74,6 +76,11 @@ public class ScriptOtherGet : MonoBehaviour {
     //---
     public void OnClose()
     {
+        // 閉じる演出中の二度押しは無視
+        if (is_close)
+            return;
+        is_close = true;
+
         SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("se_treasure", 0f);
 
         transform.DOScale(0.1f, 0.2f);

@@ -51,12 +51,12 @@ public class ScriptRanking : MonoBehaviour
 		if(view_count == 100)
 		{
 			view_count = 1000;
-			text_view.text = "1～1000位\n<size=20>を</size>表示<size=20>する</size>";
+			text_view.text = "1～100位\n<size=20>を</size>表示<size=20>する</size>";
 		}
 		else
 		{
 			view_count = 100;
-			text_view.text = "1～100位\n<size=20>を</size>表示<size=20>する</size>";
+			text_view.text = "1～1000位\n<size=20>を</size>表示<size=20>する</size>";
 		}
 
 		// ボタンを消す

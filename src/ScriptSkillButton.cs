@@ -59,7 +59,7 @@ public class ScriptSkillButton : MonoBehaviour {
     limit			= 0;
 
     // 発動可能な時間を取得
-    use_time			= System.DateTime.Parse( SingletonMonoBehaviour<DataBaseManager>.Instance.GetCoolTime( skill_type ) );
+    use_time			= System.DateTime.Parse( SingletonMonoBehaviour<DataBaseManager>.Instance.GetCoolTime( skill_type ), System.Globalization.CultureInfo.InvariantCulture );
 
     // 有効を指定
     is_enable			= init;
@@ -198,6 +198,9 @@ public class ScriptSkillButton : MonoBehaviour {
 
 	  // 次の発動可能時間を計算
 	  use_time		= System.DateTime.Now.AddSeconds( time_next_use );
+
+	  // 発動可能時間を保存
+	  SingletonMonoBehaviour<DataBaseManager>.Instance.SetCoolTime( skill_type, use_time );
 
 	  // スキルの終了
 	  SingletonMonoBehaviour<SkillManager>.Instance.OnEndSkill( skill_type );

@@ -107,8 +107,8 @@ public class ScriptTreasure : MonoBehaviour
             // full scale, so every branch must set it.
             image_chara.transform.localScale = new Vector2(0.7f, 0.7f);
             
-            // This branch shows the bonus text but never activates text_bonus; it relies on it
-            // having been left active.
+            // The coin and crystal branch hides text_bonus, so this branch shows it again.
+            text_bonus.gameObject.SetActive(true);
             text_bonus.text = "帮手\n<size=40>参战!!</size>";
             effect_bonus.gameObject.SetActive(true);
         }

@@ -704,7 +704,7 @@ public class ScriptTutorial : MonoBehaviour {
                 currentText = string.Empty;
                 // The hand is destroyed at once because it was moved to another canvas and would
                 // not be removed with this object.
-                Destroy(image_hand);
+                Destroy(image_hand.gameObject);
                 image_window.transform.DOLocalMoveY(2000f, 0.2f).SetRelative().OnComplete(() => {
                     Destroy(gameObject);
                 });

@@ -175,14 +175,14 @@ public class SkillManager : SingletonMonoBehaviour<SkillManager>
     public const int SKILL_YOUMU = 7;
 
     void Awake(){
-        Init();
-
-        // Init runs before this duplicate check, so a second manager also rebuilds its skill list
-        // and arrow tweens before it removes itself.
+        // The duplicate check comes before Init, so a second manager removes itself without
+        // rebuilding the skill list and arrow tweens.
         if(this != Instance){
             Destroy(this);
             return;
         }
+
+        Init();
 
         // Only the surviving instance is kept across scene loads.
         DontDestroyOnLoad(this.gameObject);
@@ -464,6 +464,13 @@ public class SkillManager : SingletonMonoBehaviour<SkillManager>
 
     private void OnEnable(){
         TouchManager.Instance.FlickComplete += OnFlick;
+    }
+
+    private void OnDisable(){
+        // 終了時はTouchManagerが先に破棄されていることがある
+        if(TouchManager.Instance != null){
+            TouchManager.Instance.FlickComplete -= OnFlick;
+        }
     }
 
     /// <summary>

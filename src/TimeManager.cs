@@ -23,9 +23,15 @@ public class TimeManager : SingletonMonoBehaviour<TimeManager> {
 
 	private void Awake(){
 		Debug.Log ("timemanager_awake");
+		// The duplicate check comes first, so a duplicate does no tutorial or login work.
+		if(this != SingletonMonoBehaviour<TimeManager>.Instance) {
+			Destroy(this);
+			return;
+		}
+		
 		Init();
 		// DateTime.Parse throws if LASTTIME is missing or not a valid date.
-		last_time = DateTime.Parse(SingletonMonoBehaviour<DataBaseManager>.Instance.GetString("LASTTIME"));
+		last_time = DateTime.Parse(SingletonMonoBehaviour<DataBaseManager>.Instance.GetString("LASTTIME"), System.Globalization.CultureInfo.InvariantCulture);
 
 		int tuto_num = SingletonMonoBehaviour<DataBaseManager>.Instance.GetInt("TUTORIAL");
 		// Tutorial steps below 38 keep the tutorial running. Steps 32 to 37 also need the login
@@ -45,13 +51,6 @@ public class TimeManager : SingletonMonoBehaviour<TimeManager> {
 			Login();
 		}
 
-		// The duplicate check comes after the tutorial and login work, so a duplicate still runs
-		// that work.
-		if(this != SingletonMonoBehaviour<TimeManager>.Instance) {
-			Destroy(this);
-			return;
-		}
-		
 		DontDestroyOnLoad (gameObject);
 	}
 
@@ -67,7 +66,7 @@ public class TimeManager : SingletonMonoBehaviour<TimeManager> {
 		int LOGINDATE = SingletonMonoBehaviour<DataBaseManager>.Instance.GetInt("LOGINDATE");
 		// As a yyyyMMdd integer, a later day is always a larger number, so one increment happens
 		// per calendar day.
-		int now = int.Parse(DateTime.Now.ToString("yyyyMMdd"));
+		int now = int.Parse(DateTime.Now.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture));
 		if(LOGINDATE < now) {
 			login_count = SingletonMonoBehaviour<DataManager>.Instance.GetLoginCount();
 			login_count ++;
@@ -120,7 +119,7 @@ public class TimeManager : SingletonMonoBehaviour<TimeManager> {
 		if(script_login == null) {
 			// Only one login screen at a time. During the tutorial it appears only when ok is set.
 			if(ok || script_tutorial == null) {
-				last_time = DateTime.Parse(SingletonMonoBehaviour<DataBaseManager>.Instance.GetString("LASTTIME"));
+				last_time = DateTime.Parse(SingletonMonoBehaviour<DataBaseManager>.Instance.GetString("LASTTIME"), System.Globalization.CultureInfo.InvariantCulture);
 				script_login = Instantiate(Resources.Load<ScriptLogin>("Prefab/Login"));
 				script_login.SetData();
 			}

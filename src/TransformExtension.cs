@@ -116,7 +116,7 @@ public static class TransformExtension {
     }
 
     public static void DoScaleUpDownNow(this Transform me,float scale = 1.2f) {
-        Vector2 now_scale = me.transform.localScale;
+        Vector3 now_scale = me.transform.localScale;
         me.transform.DOScale(now_scale * scale,0.2f).OnComplete(() => me.transform.DOScale(now_scale,0.2f));
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using NCMB;
 using UnityEngine;
@@ -154,7 +155,8 @@ public partial class JobTests
         {
             PrefabPoolManager.Instance.GetPrefab("Prefab/Movie").GetComponent<ScriptMovie>().SetData(true);
             game.Run("wait 0.5", "click button_movie_ok", "wait 9");
-            Assert.True(game.Logged("[open url]"));
+            Assert.True(game.Logged("[Adfurikun] movie reward ad played"));
+            Assert.False(game.Logged("[open url]"));
             decimal gold = DataManager.Instance.GetGold();
             int dia = DataManager.Instance.GetDia();
             Assert.True(gold >= 700 || dia >= 6);
@@ -184,6 +186,12 @@ public partial class JobTests
             game.Wait(14f);
             Assert.Equal(max - 200, EnemyManager.Instance.GetHp());
             Assert.Null(game.Find<ScriptFriendPlayer>("FriendPlayer(Clone)"));
+
+            // The 20th treasure is a helper that follows a coin or gem treasure, which hid the label.
+            var treasure = PrefabPoolManager.Instance.GetPrefab("Prefab/Treasure").GetComponent<ScriptTreasure>();
+            for (int i = 0; i < 20; i++) treasure.Init();
+            Assert.True(treasure.text_bonus.gameObject.activeSelf);
+            Assert.StartsWith("帮手", treasure.text_bonus.text);
         }
     }
 
@@ -211,6 +219,25 @@ public partial class JobTests
             game.Sql("update Main set LASTTIME = '" + DateTime.Now.AddSeconds(-125).ToString("yyyy/MM/dd HH:mm:ss") + "'");
             game.Run("wait 5", "resume", "wait 0.5");
             Assert.Equal("× 10", game.Find<ScriptLogin>("Login(Clone)").text_gold.text);
+
+            // A locale with dots in its dates, and one with another calendar: the times keep the fixed format.
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                foreach (var name in new[] { "de-DE", "th-TH" })
+                {
+                    CultureInfo.CurrentCulture = new CultureInfo(name);
+                    game.Run("click button_ok", "wait 1", "pause");
+                    Assert.StartsWith(DateTime.Now.ToString("yyyy/MM/dd ", CultureInfo.InvariantCulture), (string)game.Sql("select LASTTIME from Main").Rows[0]["LASTTIME"]);
+                    game.Sql("update Main set LASTTIME = '" + DateTime.Now.AddSeconds(-125).ToString("yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture) + "'");
+                    game.Run("resume", "wait 0.5");
+                    Assert.Equal("× 10", game.Find<ScriptLogin>("Login(Clone)").text_gold.text);
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }

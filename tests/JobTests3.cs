@@ -54,10 +54,10 @@ public partial class JobTests
             Assert.NotEqual(string.Empty, DataManager.Instance.GetNcmbId());
 
             game.Run("click button_view");
-            Assert.StartsWith("1～1000位", ranking.text_view.text);
+            Assert.StartsWith("1～100位", ranking.text_view.text);
             Assert.Equal(3, ranking.content_all.transform.childCount);
             game.Run("click button_view");
-            Assert.StartsWith("1～100位", ranking.text_view.text);
+            Assert.StartsWith("1～1000位", ranking.text_view.text);
             game.Run("click button_twitter 2", "wait 1");
             Assert.True(game.Logged("20F到達！現在2位！"));
         }
@@ -140,6 +140,10 @@ public partial class JobTests
             Assert.Equal(1, game.Count("[sound] se_attack"));
             Assert.True(game.Logged("[sound] se_attack1 vol 0.3"));
             Assert.True(game.Logged("[sound] voice_marisa vol 0.7"));
+            // Ten more voices in the same frame: all ten voice sources are busy for the last one, which still plays.
+            var voices = System.Threading.Tasks.Task.Run(() => { for (int i = 0; i < 10; i++) AudioManager.Instance.PlayVOICE("voice_marisa"); });
+            Assert.True(voices.Wait(5000));
+            Assert.Equal(11, game.Count("[sound] voice_marisa"));
             game.Wait(0.2f);
             AudioManager.Instance.PlaySE("se_attack2");
             Assert.True(game.Logged("[sound] se_attack2 vol 0.3"));
