@@ -25,17 +25,17 @@ public class CharactorManager : SingletonMonoBehaviour<CharactorManager> {
 
 
 	/// <summary>
-	/// Init runs before the duplicate check, so a duplicate still loads sprites and characters
-	/// before it is removed.
+	/// The duplicate check runs before Init, so a duplicate is removed without loading sprites and
+	/// characters.
 	/// </summary>
 	void Awake() {
-
-		Init ();
 
 		if (this != SingletonMonoBehaviour<CharactorManager>.Instance) {
 			Destroy(this);
 			return;
 		}
+
+		Init ();
 
 		DontDestroyOnLoad(this.gameObject);
 	}
