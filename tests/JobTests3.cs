@@ -141,8 +141,9 @@ public partial class JobTests
             Assert.True(game.Logged("[sound] se_attack1 vol 0.3"));
             Assert.True(game.Logged("[sound] voice_marisa vol 0.7"));
             // Ten more voices in the same frame: all ten voice sources are busy for the last one, which still plays.
-            var voices = System.Threading.Tasks.Task.Run(() => { for (int i = 0; i < 10; i++) AudioManager.Instance.PlayVOICE("voice_marisa"); });
-            Assert.True(voices.Wait(5000));
+            var voices = new System.Threading.Thread(() => { for (int i = 0; i < 10; i++) AudioManager.Instance.PlayVOICE("voice_marisa"); }) { IsBackground = true };
+            voices.Start();
+            Assert.True(voices.Join(5000));
             Assert.Equal(11, game.Count("[sound] voice_marisa"));
             game.Wait(0.2f);
             AudioManager.Instance.PlaySE("se_attack2");
