@@ -223,7 +223,7 @@ public class ScriptTutorial : MonoBehaviour {
                 SetText("不必慌张。\n我会从基础开始教你怎么战斗的！");
                 break;
 
-            case 4:
+            case TUTORIAL_TAP:
                 SetText("首先请点击画面\n攻击怪兽试试！");
                 enemy_hp = EnemyManager.Instance.GetHp();
                 break;
@@ -236,7 +236,7 @@ public class ScriptTutorial : MonoBehaviour {
                 SetText("金币可通过等待一定时间\n或用手指划过来回收。");
                 break;
 
-            case 7:
+            case TUTORIAL_SKILL:
                 SetText("就这样多次点击\n打倒这只怪兽试试！");
                 floor1 = DataManager.Instance.GetFloor();
                 break;
@@ -267,7 +267,7 @@ public class ScriptTutorial : MonoBehaviour {
                 // The copy is made 0.3 s after the lock comes up, and enabled 0.4 s after. The 0.4
                 // s callbacks use focus, so they depend on the 0.3 s creation having already run.
                 DOVirtual.DelayedCall(0.3f, () => {
-                    focus = Instantiate(object_skill_levelup, image_lock.transform, false) as GameObject;
+                    focus = Instantiate(object_skill_levelup, image_lock.transform, false);
                 }).OnComplete(() =>
                 {
                     focus.transform.position = object_skill_levelup.transform.position;
@@ -283,7 +283,7 @@ public class ScriptTutorial : MonoBehaviour {
                 image_hand.transform.SetPosXY(2.2f, -1.2f);
                 HandMove(true);
 
-                skill_level = SkillManager.Instance.GetLevel(0);
+                skill_level = SkillManager.Instance.GetLevel(SkillManager.SKILL_TAP);
                 break;
 
             case TUTORIAL_GACHA:
@@ -325,7 +325,7 @@ public class ScriptTutorial : MonoBehaviour {
             case TUTORIAL_GACHA_START_MOVE:
                 SetLock(true);
                 DOVirtual.DelayedCall(0.3f, () => {
-                    focus = Instantiate(object_gacha_start, image_lock.transform, false) as GameObject;
+                    focus = Instantiate(object_gacha_start, image_lock.transform, false);
                 }).OnComplete(() =>
                 {
                     focus.transform.position = object_gacha_start.transform.position;
@@ -381,7 +381,7 @@ public class ScriptTutorial : MonoBehaviour {
                 // is then copied the same way as the skill button.
                 GameObject object_chara_levelup = GameObject.Find("Chara(Clone)").transform.Find("ButtonLevelUp").gameObject;
                 DOVirtual.DelayedCall(0.3f, () => {
-                    focus = Instantiate(object_chara_levelup, image_lock.transform, false) as GameObject;
+                    focus = Instantiate(object_chara_levelup, image_lock.transform, false);
                 }).OnComplete(() =>
                 {
                     focus.transform.position = object_chara_levelup.transform.position;
@@ -487,7 +487,7 @@ public class ScriptTutorial : MonoBehaviour {
             case 37:
                 SetText("经过一定时间会自动恢复\n也能扫过她们使其立即恢复行动。");
                 break;
-            case 38:
+            case TUTORIAL_LAST2:
                 SetText("好啦，接来下就是真正的战斗了！\n让我见识一下你的实力吧！！");
                 break;
         }
@@ -504,7 +504,7 @@ public class ScriptTutorial : MonoBehaviour {
     void Update() {
 
         switch (tutorial_no) {
-            case 4:
+            case TUTORIAL_TAP:
                 // The tap step advances once the enemy has lost more than 2 HP since case 4
                 // recorded enemy_hp, or once it is almost dead. The second test covers an enemy
                 // whose HP was already too low to drop by more than 2.
@@ -513,7 +513,7 @@ public class ScriptTutorial : MonoBehaviour {
                     return;
                 }
                 break;
-            case 7:
+            case TUTORIAL_SKILL:
                 if (DataManager.Instance.GetFloor() > floor1) {
                    Tutorial();
                    return;
@@ -526,7 +526,7 @@ public class ScriptTutorial : MonoBehaviour {
                 }
                 break;
             case TUTORIAL_SKILL_LEVELUP_MOVE:
-                if (SkillManager.Instance.GetLevel(0) > skill_level) {
+                if (SkillManager.Instance.GetLevel(SkillManager.SKILL_TAP) > skill_level) {
                    Tutorial();
                    return;
                 }
@@ -578,7 +578,7 @@ public class ScriptTutorial : MonoBehaviour {
                     return;
                 }
                 break;
-            case 32:
+            case TUTORIAL_BOSS:
                 // This check passes on any floor that is a multiple of 10, including the floor the
                 // player is already on when step 32 begins. Step 32 is reached by SetStart or by
                 // advancing from step 31.
@@ -603,8 +603,7 @@ public class ScriptTutorial : MonoBehaviour {
             if (button_page.interactable == false && button_page.gameObject.activeSelf) {
                 switch (tutorial_no) {
                     case TUTORIAL_SKILL_LEVELUP:
-                    // 17 is TUTORIAL_GACHA_START.
-                    case 17:
+                    case TUTORIAL_GACHA_START:
                     case TUTORIAL_CHARA_LEVELUP:
                         SetLock(false, true);
                        DOVirtual.DelayedCall(0.1f, () => {
@@ -619,7 +618,7 @@ public class ScriptTutorial : MonoBehaviour {
                         // position, so that it shows above the lock while the rest of the screen
                         // stays blocked.
                         GameObject target = GameObject.Find("ImageCharaStatus");
-                        focus = Instantiate(target, image_lock.transform, false) as GameObject;
+                        focus = Instantiate(target, image_lock.transform, false);
                         focus.transform.position = target.transform.position;
                         break;
                     case TUTORIAL_NAME_MOVE:
@@ -659,11 +658,11 @@ public class ScriptTutorial : MonoBehaviour {
             return;
         AudioManager.Instance.PlaySE("se_ok");
         switch (tutorial_no) {
-            case 4:
-            case 7:
-            case 11:
-            case 17:
-            case 21:
+            case TUTORIAL_TAP:
+            case TUTORIAL_SKILL:
+            case TUTORIAL_SKILL_LEVELUP:
+            case TUTORIAL_GACHA_START:
+            case TUTORIAL_CHARA_LEVELUP:
                 SetLock(false, false);
                 break;
             case TUTORIAL_GACHA:
@@ -671,13 +670,13 @@ public class ScriptTutorial : MonoBehaviour {
                 SetLock(false, false);
                 break;
             case TUTORIAL_SKILL_LEVELUP_MOVE:
-            case 18:
-            case 19:
-            case 22:
-            case 24:
+            case TUTORIAL_GACHA_START_MOVE:
+            case TUTORIAL_GACHA_START_OK:
+            case TUTORIAL_CHARA_LEVELUP_MOVE:
+            case TUTORIAL_CHARA_STATUS:
             case TUTORIAL_NAME_MOVE:
                 break;
-            case 28:
+            case TUTORIAL_NAME:
                 image_name.gameObject.SetActive(true);
                 // The default name is a random six-digit number added to the fixed prefix.
                 text_name.text = "住人No." + CommonManager.Instance.GetRandomRange(111111, 999999);
@@ -698,7 +697,7 @@ public class ScriptTutorial : MonoBehaviour {
                     SingletonMonoBehaviour<TimeManager>.Instance.Login(true);
                 });
                 break;
-            case 38:
+            case TUTORIAL_LAST2:
                 tutorial_no++;
                 DataBaseManager.Instance.SetData("TUTORIAL", tutorial_no);
                 currentText = string.Empty;

@@ -36,10 +36,10 @@ public class TimeManager : SingletonMonoBehaviour<TimeManager> {
 		int tuto_num = SingletonMonoBehaviour<DataBaseManager>.Instance.GetInt("TUTORIAL");
 		// Tutorial steps below 38 keep the tutorial running. Steps 32 to 37 also need the login
 		// screen, so Login(true) skips the tutorial check.
-		if(tuto_num < 38) {
+		if(tuto_num < ScriptTutorial.TUTORIAL_LAST2) {
 			script_tutorial.gameObject.SetActive(true);
 			// ガチャガチャリザルト表示チュートリアル
-			if(tuto_num > 31) {
+			if(tuto_num > ScriptTutorial.TUTORIAL_LAST) {
 				Login(true);
 			}
 		} else {
