@@ -358,9 +358,9 @@ public class DataManager : SingletonMonoBehaviour<DataManager>
 		decimal ngold = base_gold;
 
 		// スキルによる増幅
-		if (SingletonMonoBehaviour<SkillManager>.Instance.GetSkill(6)) {
+		if (SingletonMonoBehaviour<SkillManager>.Instance.GetSkill(SkillManager.SKILL_NAZU)) {
 			// Skill 6 adds its value in hundredths of a percent: 500 adds 5%.
-			ngold += ngold * SingletonMonoBehaviour<SkillManager>.Instance.GetAtk(6) / 10000;
+			ngold += ngold * SingletonMonoBehaviour<SkillManager>.Instance.GetAtk(SkillManager.SKILL_NAZU) / 10000;
 		}
 
 		return ngold;

@@ -1336,7 +1336,7 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
     }
 
     public void UpdateTap () {
-        this.text_tap.SetText (SingletonMonoBehaviour<SkillManager>.Instance.GetAtk (0), "点击：");
+        this.text_tap.SetText (SingletonMonoBehaviour<SkillManager>.Instance.GetAtk (SkillManager.SKILL_TAP), "点击：");
     }
 
     public void OnChara () {
@@ -1702,16 +1702,16 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
         
         decimal atk = 0;
         if (cri) {
-            atk = SingletonMonoBehaviour<SkillManager>.Instance.GetAtk (0) * 3;
-            if (SingletonMonoBehaviour<SkillManager>.Instance.GetSkill (7)) {
-                atk += atk * SingletonMonoBehaviour<SkillManager>.Instance.GetAtk (7) / 10000;
+            atk = SingletonMonoBehaviour<SkillManager>.Instance.GetAtk (SkillManager.SKILL_TAP) * 3;
+            if (SingletonMonoBehaviour<SkillManager>.Instance.GetSkill (SkillManager.SKILL_YOUMU)) {
+                atk += atk * SingletonMonoBehaviour<SkillManager>.Instance.GetAtk (SkillManager.SKILL_YOUMU) / 10000;
             }
             SingletonMonoBehaviour<AudioManager>.Instance.PlaySE ("se_attack_cri");
             DamageEnemy (atk, pos, true, true);
         } else {
-            atk = SingletonMonoBehaviour<SkillManager>.Instance.GetAtk (0);
-            if (SingletonMonoBehaviour<SkillManager>.Instance.GetSkill (7)) {
-                atk += atk * SingletonMonoBehaviour<SkillManager>.Instance.GetAtk (7) / 10000;
+            atk = SingletonMonoBehaviour<SkillManager>.Instance.GetAtk (SkillManager.SKILL_TAP);
+            if (SingletonMonoBehaviour<SkillManager>.Instance.GetSkill (SkillManager.SKILL_YOUMU)) {
+                atk += atk * SingletonMonoBehaviour<SkillManager>.Instance.GetAtk (SkillManager.SKILL_YOUMU) / 10000;
             }
             SingletonMonoBehaviour<AudioManager>.Instance.PlaySE ("se_tap");
             DamageEnemy (atk, pos, false, true);

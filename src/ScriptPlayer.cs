@@ -401,10 +401,10 @@ public class ScriptPlayer : MonoBehaviour
 		decimal damage = GetAtk();
 
 		// スキル時の攻撃力
-		if(SingletonMonoBehaviour<SkillManager>.Instance.GetSkill(3))
+		if(SingletonMonoBehaviour<SkillManager>.Instance.GetSkill(SkillManager.SKILL_MEIRIN))
 		{
 			// 攻撃力アップ
-			damage += (damage * SingletonMonoBehaviour<SkillManager>.Instance.GetAtk(3) / 10000);
+			damage += (damage * SingletonMonoBehaviour<SkillManager>.Instance.GetAtk(SkillManager.SKILL_MEIRIN) / 10000);
 		}
 
 		string effect = "Prefab/punch-1";
@@ -416,11 +416,11 @@ public class ScriptPlayer : MonoBehaviour
 		bool is_cri = false;
 
 		int cri_plus = 0;
-		if(SingletonMonoBehaviour<SkillManager>.Instance.GetSkill(5))
+		if(SingletonMonoBehaviour<SkillManager>.Instance.GetSkill(SkillManager.SKILL_TEI))
 		{
 			// Skill 5 value is in hundredths of a percent, and the integer cast drops the
 			// fraction, e.g. 250 becomes +2 percent.
-			cri_plus = (int)((float)SingletonMonoBehaviour<SkillManager>.Instance.GetAtk(5) / 100);
+			cri_plus = (int)((float)SingletonMonoBehaviour<SkillManager>.Instance.GetAtk(SkillManager.SKILL_TEI) / 100);
 		}
 
 		string se;
@@ -609,13 +609,12 @@ public class ScriptPlayer : MonoBehaviour
 			if(speed_rest < 1f)
 			{
 				// 速度アップスキル
-				if(SingletonMonoBehaviour<SkillManager>.Instance.GetSkill(4))
+				if(SingletonMonoBehaviour<SkillManager>.Instance.GetSkill(SkillManager.SKILL_AYA))
 				{
 					// The skill shortens the interval by GetAtk(4) in hundredths of a percent,
 					// e.g. speed 6 with 2500 gives 6 - 1.5 - 1 = 3.5 seconds added. The -1 offsets
 					// the trigger at speed_rest < 1.
-					speed_rest += GetSpeed() - GetSpeed() * (float)SingletonMonoBehaviour<SkillManager>.Instance.GetAtk(
-						4) / 10000f - 1;
+					speed_rest += GetSpeed() - GetSpeed() * (float)SingletonMonoBehaviour<SkillManager>.Instance.GetAtk(SkillManager.SKILL_AYA) / 10000f - 1;
 				}
 				else
 				{

@@ -104,7 +104,7 @@ public class ScriptRanking : MonoBehaviour
 					SingletonMonoBehaviour<DataManager>.Instance.GetTensei(), 
 					SingletonMonoBehaviour<CharactorManager>.Instance.GetPlayerList().Count,
 					SingletonMonoBehaviour<EnemyManager>.Instance.GetCardCount(),
-					SingletonMonoBehaviour<SkillManager>.Instance.GetAtk(0),
+					SingletonMonoBehaviour<SkillManager>.Instance.GetAtk(SkillManager.SKILL_TAP),
 					true);
 			}
 			else
@@ -130,7 +130,7 @@ public class ScriptRanking : MonoBehaviour
 			SingletonMonoBehaviour<DataManager>.Instance.GetTensei(), 
 			SingletonMonoBehaviour<CharactorManager>.Instance.GetPlayerList().Count,
 			SingletonMonoBehaviour<EnemyManager>.Instance.GetCardCount(),
-			SingletonMonoBehaviour<SkillManager>.Instance.GetAtk(0),
+			SingletonMonoBehaviour<SkillManager>.Instance.GetAtk(SkillManager.SKILL_TAP),
 			true);
 	}
 

@@ -112,7 +112,7 @@ public class ScriptSkill : MonoBehaviour {
       SingletonMonoBehaviour<PrefabPoolManager>.Instance.GetPrefab( "Prefab/effect_levelup", image_chara.transform.position, 0.5f );
 
       // スキルのボタンをアンロック
-      if( skill == 0 ){
+      if( skill == SkillManager.SKILL_TAP ){
 
 	// ボタンを解放
 	SingletonMonoBehaviour<SkillManager>.Instance.Unlock();
@@ -181,23 +181,23 @@ public class ScriptSkill : MonoBehaviour {
       // skills 1 and 2, or +2.50% for skills 3, 5, 6 and 7. Skill 4 is a discount, so it shows
       // with a minus sign.
       switch( skill ){	
-      case 0:
+      case SkillManager.SKILL_TAP:
 	// int型で表示
 	text_atk.SetText( SingletonMonoBehaviour<SkillManager>.Instance.GetAtk( skill ) );	
 	break;
-      case 1:
-      case 2:
+      case SkillManager.SKILL_MARISA:
+      case SkillManager.SKILL_SAKUYA:
 	// 倍率（小数点以下１位）で設定
 	text_atk.text		=  ( SingletonMonoBehaviour<SkillManager>.Instance.GetAtk( skill ) / 100 ).ToString( "f1" ) + "倍(点击)";
 	break;
-      case 3:
-      case 5:
-      case 6:
-      case 7:
+      case SkillManager.SKILL_MEIRIN:
+      case SkillManager.SKILL_TEI:
+      case SkillManager.SKILL_NAZU:
+      case SkillManager.SKILL_YOUMU:
 	// パーセント（小数点以下２位）で設定
 	text_atk.text		= "+" + ( (float) SingletonMonoBehaviour<SkillManager>.Instance.GetAtk( skill ) / 100.0f ).ToString( "f2" ) + "%";
 	break;
-      case 4:
+      case SkillManager.SKILL_AYA:
 	// 割引
 	text_atk.text		= "-" + ( (float) SingletonMonoBehaviour<SkillManager>.Instance.GetAtk( skill ) / 100.0f ).ToString( "f2" ) + "%";
 	break;	
@@ -319,24 +319,24 @@ public class ScriptSkill : MonoBehaviour {
     
     // Only skills 0 to 7 have a format. Any other index leaves txt unchanged.
     switch( skill ){	
-    case 0:
+    case SkillManager.SKILL_TAP:
       // int型で表示
       txt.SetText( SingletonMonoBehaviour<SkillManager>.Instance.GetAtkPlus( skill, val ), "(+", ")" );	
       break;
-    case 1:
-    case 2:
+    case SkillManager.SKILL_MARISA:
+    case SkillManager.SKILL_SAKUYA:
       // 倍率（小数点以下１位）で設定
       txt.text			= "(+" + ( (float) SingletonMonoBehaviour<SkillManager>.Instance.GetAtkPlus( skill, val ) / 100.0f ).ToString( "f1" ) + "倍)";
       break;
-    case 3:
-    case 5:
-    case 6:
-    case 7:
+    case SkillManager.SKILL_MEIRIN:
+    case SkillManager.SKILL_TEI:
+    case SkillManager.SKILL_NAZU:
+    case SkillManager.SKILL_YOUMU:
       // パーセント（小数点以下２位）で設定
       txt.text			= "(+" + ( (float) SingletonMonoBehaviour<SkillManager>.Instance.GetAtkPlus( skill, val ) / 100.0f ).ToString( "f2" ) + "%)";
       break;
       
-    case 4:
+    case SkillManager.SKILL_AYA:
       // 割引
       txt.text			= "(-" + ( (float) SingletonMonoBehaviour<SkillManager>.Instance.GetAtkPlus( skill, val ) / 100.0f ).ToString( "f2" ) + "%)";
       break;
@@ -353,7 +353,7 @@ public class ScriptSkill : MonoBehaviour {
   public void Unlock(){
     
     // 非表示であれば、レベルチェック
-    if( image_unlock.gameObject.activeSelf == true && SingletonMonoBehaviour<SkillManager>.Instance.GetUnlock( skill ) <= SingletonMonoBehaviour<SkillManager>.Instance.GetLevel( 0 ) ){
+    if( image_unlock.gameObject.activeSelf == true && SingletonMonoBehaviour<SkillManager>.Instance.GetUnlock( skill ) <= SingletonMonoBehaviour<SkillManager>.Instance.GetLevel( SkillManager.SKILL_TAP ) ){
 
       // 非表示
       image_unlock.gameObject.SetActive( false );
@@ -386,7 +386,7 @@ public class ScriptSkill : MonoBehaviour {
     image_chara.sprite			= SingletonMonoBehaviour<SkillManager>.Instance.GetSprite( skill );
     
     // 攻撃力スキル以外はアンロックテキストと影を表示
-    if( skill == 0 ){
+    if( skill == SkillManager.SKILL_TAP ){
 
       // アンロック（封魔針スキルのアンロック）
       image_unlock.gameObject.SetActive( false );

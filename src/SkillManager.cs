@@ -455,7 +455,7 @@ public class SkillManager : SingletonMonoBehaviour<SkillManager>
     public void Unlock(){
         for(int i = 0; i < skill_list.Count; i++){
             // Index 0 is the tap skill, which has no unlock step.
-            if(i == 0)
+            if(i == SKILL_TAP)
                 continue;
 
             script_skill_list[i].Unlock();
