@@ -1435,9 +1435,9 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
     }
     
     private void UpdateGacha () {
-        // The collection total is fixed at 110 here. The percent is 110f-based, so it has one
-        // decimal, for example 55 characters give 50.0%.
-        this.text_gacha_count.text = "收集度" + "\n" + "<size=50>" + SingletonMonoBehaviour<CharactorManager>.Instance.GetPlayerList().Count.ToString() + "/" + 110.ToString() + "</size>" + "\n" + "(" + (SingletonMonoBehaviour<CharactorManager>.Instance.GetPlayerList().Count / 110f * 100f).ToString("f1") + "%)";
+        // The percent is taken over MAX_CHARA as a float, so it has one decimal, for example 55
+        // characters give 50.0%.
+        this.text_gacha_count.text = "收集度" + "\n" + "<size=50>" + SingletonMonoBehaviour<CharactorManager>.Instance.GetPlayerList().Count.ToString() + "/" + CharactorManager.MAX_CHARA.ToString() + "</size>" + "\n" + "(" + (SingletonMonoBehaviour<CharactorManager>.Instance.GetPlayerList().Count / (float)CharactorManager.MAX_CHARA * 100f).ToString("f1") + "%)";
         {
             int val = USE_GACHA_DIA;
             if (SingletonMonoBehaviour<DataManager>.Instance.GetDia () >= val) {
@@ -1601,7 +1601,7 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
     }
 
     public void OnOtherScaleTwitter () {
-        SingletonMonoBehaviour<SocialManager>.Instance.Twitter (4, 0, this.text_other_scale_name.text);
+        SingletonMonoBehaviour<SocialManager>.Instance.Twitter (SocialManager.TYPE_TWITTER_CARD, 0, this.text_other_scale_name.text);
     }
 
     public void OnOther () {
@@ -1633,7 +1633,7 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
     }
 
     public void OnTwitter () {
-        SingletonMonoBehaviour<SocialManager>.Instance.Twitter (0, 0,
+        SingletonMonoBehaviour<SocialManager>.Instance.Twitter (SocialManager.TYPE_TWITTER_NORMAL, 0,
             (SingletonMonoBehaviour<DataManager>.Instance.GetFloor () % 10 == 0) ? PlayManager.Instance.text_enemy_name.text : string.Empty);
     }
 

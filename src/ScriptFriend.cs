@@ -38,7 +38,7 @@ public class ScriptFriend : MonoBehaviour
 		text_rank.text = "by " + RankingManager.Instance.GetFriendData().rankNum.ToString() + "位";
 		// The character is picked at random and kept so the helper spawned at the end shows the
 		// same sprite.
-		int chara_no = SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange(1, 110);
+		int chara_no = SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange(1, CharactorManager.MAX_CHARA);
 		image_chara.sprite = SingletonMonoBehaviour<CharactorManager>.Instance.GetSprite(chara_no);
 		image_chara.DoFadeFromTo(0f, 1f, 0.3f);
 		image_cutin.sprite = SingletonMonoBehaviour<StageManager>.Instance.GetSprite(RankingManager.Instance.GetFriendData().floor);

@@ -62,12 +62,12 @@ public class ScriptGacha : MonoBehaviour
 		transform.DoScaleUpDown(1.3f);
 		// The local no shadows the field; the field is assigned only after the redraw loop
 		// settles.
-		int no = SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange(1, 110);//110
+		int no = SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange(1, CharactorManager.MAX_CHARA);
 		ScriptPlayer data = SingletonMonoBehaviour<CharactorManager>.Instance.GetPlayerData(no);
 		// While fewer than 10 characters are owned, an already owned number is redrawn, so early
 		// draws always give a new character; from 10 owned on, duplicates are kept.
 		while(SingletonMonoBehaviour<CharactorManager>.Instance.GetPlayerList().Count < 10 && data != null){
-			no = SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange(1, 110);//110
+			no = SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange(1, CharactorManager.MAX_CHARA);
 			data = SingletonMonoBehaviour<CharactorManager>.Instance.GetPlayerData(no);
 		}
 		SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("se_get");

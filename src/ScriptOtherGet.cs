@@ -111,6 +111,6 @@ public class ScriptOtherGet : MonoBehaviour {
 
     public void OnTwitter()
     {
-        SingletonMonoBehaviour<SocialManager>.Instance.Twitter(4, 0, text_name.text);
+        SingletonMonoBehaviour<SocialManager>.Instance.Twitter(SocialManager.TYPE_TWITTER_CARD, 0, text_name.text);
     }
 }

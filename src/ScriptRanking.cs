@@ -155,6 +155,6 @@ public class ScriptRanking : MonoBehaviour
 	public void OnTwitter()
 	{
 		// ツイート
-		SingletonMonoBehaviour<SocialManager>.Instance.Twitter(5, 0);
+		SingletonMonoBehaviour<SocialManager>.Instance.Twitter(SocialManager.TYPE_TWITTER_RANKING, 0);
 	}
 }

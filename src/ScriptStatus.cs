@@ -275,7 +275,7 @@ public class ScriptStatus : MonoBehaviour {
   public void OnTwitter(){
 
     // ツイート
-    SingletonMonoBehaviour<SocialManager>.Instance.Twitter( 3,
+    SingletonMonoBehaviour<SocialManager>.Instance.Twitter( SocialManager.TYPE_TWITTER_STATUS,
 							    no,
 							    string.Empty );
   }
