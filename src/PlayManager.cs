@@ -218,9 +218,8 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
             DOShakePosition (0.5f, 20, 10, 90, false, true);
         this.image_bg.DOFade (0.2f, 0.1f).SetLoops (2, LoopType.Yoyo);
         SingletonMonoBehaviour<PrefabPoolManager>.Instance.GetPrefab ("Prefab/2D_PickItem_01", new Vector2 (-1.5f + Random.Range (-0.5f, 0.5f), 0 + Random.Range (-0.5f, 0.5f)), 2);
-        // The loop bound reuses USE_GACHA_DIA, so this first burst always drops 10 coins, each
-        // worth gold.
-        for (int i = 0; i < USE_GACHA_DIA; i++) {
+        // This first burst always drops 10 coins, each worth gold.
+        for (int i = 0; i < 10; i++) {
             ScriptCoin coin = SingletonMonoBehaviour<PrefabPoolManager>.Instance.GetPrefab ("Prefab/Coin").GetComponent<ScriptCoin> ();
             coin.SetValue (gold);
         }
@@ -236,7 +235,7 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
             
             this.image_bg.DOFade (0.2f, 0.1f).SetLoops (2, LoopType.Yoyo);
             SingletonMonoBehaviour<PrefabPoolManager>.Instance.GetPrefab ("Prefab/2D_PickItem_01", new Vector2 (-1.5f + Random.Range (-0.5f, 0.5f), 0 + Random.Range (-0.5f, 0.5f)), 2);
-            for (int i = 0; i < USE_GACHA_DIA; i++) {
+            for (int i = 0; i < 10; i++) {
                 ScriptCoin coin = SingletonMonoBehaviour<PrefabPoolManager>.Instance.GetPrefab ("Prefab/Coin").GetComponent<ScriptCoin> ();
                 coin.SetValue (gold);
             }
@@ -735,15 +734,15 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
                         // extra ring on 100th floors is offset by 15° to fill the gaps, and is
                         // fired 0.5 s later.
                         float dir = i * 30;
-                        float x = Mathf.Cos (0.01745329f * dir) * 7;
-                        float y = Mathf.Sin (0.01745329f * dir) * 7;
+                        float x = Mathf.Cos (Mathf.Deg2Rad * dir) * 7;
+                        float y = Mathf.Sin (Mathf.Deg2Rad * dir) * 7;
                         Bullet (new Vector2(), x, y, 2);
                     }
                     if (floor % 100 == 0){
                         for (int i = 12; i < 24; i++) {
                             float dir = i * 30 + 15;
-                            float x = Mathf.Cos (0.01745329f * dir) * 7;
-                            float y = Mathf.Sin (0.01745329f * dir) * 7;
+                            float x = Mathf.Cos (Mathf.Deg2Rad * dir) * 7;
+                            float y = Mathf.Sin (Mathf.Deg2Rad * dir) * 7;
                             Bullet (new Vector2(), x, y, 2, 0.5f);
                         }
                     }
@@ -756,16 +755,16 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
                         // below straight down to roughly straight up. This assumes 0° points right
                         // in world space.
                         float dir = -90 + SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange (1, 24) * 7;
-                        float x = Mathf.Cos (0.01745329f * dir) * 7;
-                        float y = Mathf.Sin (0.01745329f * dir) * 7;
+                        float x = Mathf.Cos (Mathf.Deg2Rad * dir) * 7;
+                        float y = Mathf.Sin (Mathf.Deg2Rad * dir) * 7;
                         Bullet (new Vector2(), x, y, 2, i * 0.1f);
                         SingletonMonoBehaviour<AudioManager>.Instance.PlaySE ("se_shot", i * 0.1f);
                     }
                     if (floor % 100 == 0){
                         for (int i = 12; i < 24; i++) {
                             float dir = -90 + SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange (1, 24) * 7;
-                            float x = Mathf.Cos (0.01745329f * dir) * 7;
-                            float y = Mathf.Sin (0.01745329f * dir) * 7;
+                            float x = Mathf.Cos (Mathf.Deg2Rad * dir) * 7;
+                            float y = Mathf.Sin (Mathf.Deg2Rad * dir) * 7;
                             Bullet (new Vector2(), x, y, 2, i * 0.1f);
                             SingletonMonoBehaviour<AudioManager>.Instance.PlaySE ("se_shot", i * 0.1f);
                         }
@@ -778,16 +777,16 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
                             // The normal pattern sweeps from 10° down to -70° in 10° steps, 0.1 s
                             // apart. 100th floors sweep 12 steps from 90° down to -20°.
                             float dir = 10 - i * 10;
-                            float x = Mathf.Cos (0.01745329f * dir) * 7;
-                            float y = Mathf.Sin (0.01745329f * dir) * 7;
+                            float x = Mathf.Cos (Mathf.Deg2Rad * dir) * 7;
+                            float y = Mathf.Sin (Mathf.Deg2Rad * dir) * 7;
                             Bullet (new Vector2(), x, y, 2, i * 0.1f);
                             SingletonMonoBehaviour<AudioManager>.Instance.PlaySE ("se_shot", i * 0.1f);
                         }
                     } else{
                         for (int i = 0; i < 12; i++) {
                             float dir = 90 - i * 10;
-                            float x = Mathf.Cos (0.01745329f * dir) * 7;
-                            float y = Mathf.Sin (0.01745329f * dir) * 7;
+                            float x = Mathf.Cos (Mathf.Deg2Rad * dir) * 7;
+                            float y = Mathf.Sin (Mathf.Deg2Rad * dir) * 7;
                             Bullet (new Vector2(), x, y, 2, i * 0.1f);
                             SingletonMonoBehaviour<AudioManager>.Instance.PlaySE ("se_shot", i * 0.1f);
                         }
@@ -800,8 +799,8 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
                             // The mirror sweep of case 2: from 10° up to 90°, or from -70° up to
                             // 40° on 100th floors.
                             float dir = 10 + i * 10;
-                            float x = Mathf.Cos (0.01745329f * dir) * 7;
-                            float y = Mathf.Sin (0.01745329f * dir) * 7;
+                            float x = Mathf.Cos (Mathf.Deg2Rad * dir) * 7;
+                            float y = Mathf.Sin (Mathf.Deg2Rad * dir) * 7;
                             
                             Bullet (new Vector2(), x, y, 2, i * 0.1f);
                             SingletonMonoBehaviour<AudioManager>.Instance.PlaySE ("se_shot", i * 0.1f);
@@ -810,8 +809,8 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
                     else{
                         for (int i = 0; i < 12; i++) {
                             float dir = -70 + i * 10;
-                            float x = Mathf.Cos (0.01745329f * dir) * 7;
-                            float y = Mathf.Sin (0.01745329f * dir) * 7;
+                            float x = Mathf.Cos (Mathf.Deg2Rad * dir) * 7;
+                            float y = Mathf.Sin (Mathf.Deg2Rad * dir) * 7;
                             
                             Bullet (new Vector2(), x, y, 2, i * 0.1f);
                             SingletonMonoBehaviour<AudioManager>.Instance.PlaySE ("se_shot", i * 0.1f);
@@ -959,8 +958,8 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
         ins.transform.position = new Vector2(-1.2f, 0.5f);
 
         float dir = index * 30;
-        float x = Mathf.Cos (0.01745329f * dir) * 1.8f;
-        float y = Mathf.Sin (0.01745329f * dir) * 1.8f;
+        float x = Mathf.Cos (Mathf.Deg2Rad * dir) * 1.8f;
+        float y = Mathf.Sin (Mathf.Deg2Rad * dir) * 1.8f;
         
         ins.transform.DOMove (new Vector2 (x, y), 0.2f).SetRelative ();
 
@@ -1044,7 +1043,7 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
             return;
         }
         int v = SingletonMonoBehaviour<DataManager>.Instance.GetFloor () % val;
-        SingletonMonoBehaviour<DataManager>.Instance.AddFloor (val - (int) v);
+        SingletonMonoBehaviour<DataManager>.Instance.AddFloor (val - v);
         image_bg.sprite = SingletonMonoBehaviour<StageManager>.Instance.GetSprite (0);
         CreateEnemy ();
     }
@@ -1217,10 +1216,10 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
             }, new Vector2(1065, 000), 0.1f).OnComplete (() => {
                 this.canvas_group_skill.alpha = 0;
             });
-            Text t = footer_list[0].transform.Find("Text").GetComponent<Text>();
+            Text t = footer_list[TAB_SKILL].transform.Find("Text").GetComponent<Text>();
             t.color = Color.white;
             t.transform.DOScale (1.0f, 0.1f);
-            footer_list[0].transform.DOScale (1.0f, 0.1f);
+            footer_list[TAB_SKILL].transform.DOScale (1.0f, 0.1f);
         }
 
         if (this.canvas_group_chara.alpha == 1) {
@@ -1236,10 +1235,10 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
             }, new Vector2(1065, 000), 0.1f).OnComplete (() => {
                 this.canvas_group_chara.alpha = 0;
             });
-            Text t = footer_list[1].transform.Find("Text").GetComponent<Text>();
+            Text t = footer_list[TAB_CHARA].transform.Find("Text").GetComponent<Text>();
             t.color = Color.white;
             t.transform.DOScale (1.0f, 0.1f);
-            footer_list[1].transform.DOScale (1.0f, 0.1f);
+            footer_list[TAB_CHARA].transform.DOScale (1.0f, 0.1f);
         }
 
         if (this.canvas_group_gacha.alpha == 1) {
@@ -1250,10 +1249,10 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
             }, new Vector2(1065, 000), 0.1f).OnComplete (() => {
                 this.canvas_group_gacha.alpha = 0;
             });
-            Text t = footer_list[2].transform.Find("Text").GetComponent<Text>();
+            Text t = footer_list[TAB_GACHA].transform.Find("Text").GetComponent<Text>();
             t.color = Color.white;
             t.transform.DOScale (1.0f, 0.1f);
-            footer_list[2].transform.DOScale (1.0f, 0.1f);
+            footer_list[TAB_GACHA].transform.DOScale (1.0f, 0.1f);
         }
 
         if (this.canvas_group_tensei.alpha == 1) {
@@ -1264,10 +1263,10 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
             }, new Vector2(1065, 000), 0.1f).OnComplete (() => {
                 this.canvas_group_tensei.alpha = 0;
             });
-            Text t = footer_list[3].transform.Find("Text").GetComponent<Text>();
+            Text t = footer_list[TAB_TENSEI].transform.Find("Text").GetComponent<Text>();
             t.color = Color.white;
             t.transform.DOScale (1.0f, 0.1f);
-            footer_list[3].transform.DOScale (1.0f, 0.1f);
+            footer_list[TAB_TENSEI].transform.DOScale (1.0f, 0.1f);
         }
 
         if (this.canvas_group_other.alpha == 1) {
@@ -1279,14 +1278,14 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
             }, new Vector2(1065, 000), 0.1f).OnComplete (() => {
                 this.canvas_group_other.alpha = 0;
             });
-            Text t = footer_list[4].transform.Find("Text").GetComponent<Text>();
+            Text t = footer_list[TAB_OTHER].transform.Find("Text").GetComponent<Text>();
             t.color = Color.white;
             t.transform.DOScale (1.0f, 0.1f);
-            footer_list[4].transform.DOScale (1.0f, 0.1f);
+            footer_list[TAB_OTHER].transform.DOScale (1.0f, 0.1f);
         }
 
         // Reset right away, before the close tweens finish, so OnTab can open a new tab at once.
-        tab_type = -1;
+        tab_type = TAB_NONE;
     }
     
     public void OnSkill () {
@@ -1438,16 +1437,13 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
         // The percent is taken over MAX_CHARA as a float, so it has one decimal, for example 55
         // characters give 50.0%.
         this.text_gacha_count.text = "收集度" + "\n" + "<size=50>" + SingletonMonoBehaviour<CharactorManager>.Instance.GetPlayerList().Count.ToString() + "/" + CharactorManager.MAX_CHARA.ToString() + "</size>" + "\n" + "(" + (SingletonMonoBehaviour<CharactorManager>.Instance.GetPlayerList().Count / (float)CharactorManager.MAX_CHARA * 100f).ToString("f1") + "%)";
-        {
-            int val = USE_GACHA_DIA;
-            if (SingletonMonoBehaviour<DataManager>.Instance.GetDia () >= val) {
-                button_gacha.SetEnable(true);
-            } else{
-                button_gacha.SetEnable(false);
-            }
-            
-            this.text_gacha_dia.text = val.ToString();
+        if (SingletonMonoBehaviour<DataManager>.Instance.GetDia () >= USE_GACHA_DIA) {
+            button_gacha.SetEnable(true);
+        } else{
+            button_gacha.SetEnable(false);
         }
+        
+        this.text_gacha_dia.text = USE_GACHA_DIA.ToString();
     }
 
     /// <summary>
@@ -1458,8 +1454,7 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
         if (SingletonMonoBehaviour<CommonManager>.Instance.IsButton (2f)) {
             return;
         }
-        int val = USE_GACHA_DIA;
-        if (SingletonMonoBehaviour<DataManager>.Instance.GetDia () < val) {
+        if (SingletonMonoBehaviour<DataManager>.Instance.GetDia () < USE_GACHA_DIA) {
             return;
         }
         
@@ -1471,11 +1466,11 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
         }
         this.gacha = Instantiate (Resources.Load<GameObject> ("Prefab/Gacha"));
         this.gacha.transform.SetLocalPosY (100);
-        this.gacha.GetComponent<ScriptGacha> ().SetData (val);
+        this.gacha.GetComponent<ScriptGacha> ().SetData (USE_GACHA_DIA);
         btn.Spread (1.8f, 0.5f);
         // The cost is taken after the draw panel is made, and the button is refreshed against the
         // new balance.
-        UpdateDia (-val);
+        UpdateDia (-USE_GACHA_DIA);
         UpdateGacha ();
     }
     
