@@ -289,7 +289,7 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager> {
 
 		volume_bgm = val;
 
-		_bgmSource.volume = (float)val / 10f;
+		_bgmSource.volume = val / 10f;
 
 		if (db) {
 			SingletonMonoBehaviour<DataBaseManager>.Instance.SetData ("BGM", val);
@@ -302,7 +302,7 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager> {
 		volume_se = val;
 
 		foreach (AudioSource se in _seSourceList) {
-			se.volume = (float)val / 10f;
+			se.volume = val / 10f;
 		}
 
 		if (db) {
@@ -316,7 +316,7 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager> {
 		volume_voice = val;
 
 		foreach (AudioSource voice in _voiceSourceList) {
-			voice.volume = (float)val / 10f;
+			voice.volume = val / 10f;
 		}
 
 		if (db) {

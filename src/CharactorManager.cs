@@ -52,8 +52,6 @@ public class CharactorManager : SingletonMonoBehaviour<CharactorManager> {
 
 		sprites = Resources.LoadAll<Sprite>("Image/tohodot"); 
 
-		sprites = Resources.LoadAll<Sprite>("Image/tohodot"); 
-
 		string[] name_tmp = {
 			"灵梦",
 			"魔理沙",
@@ -289,7 +287,7 @@ public class CharactorManager : SingletonMonoBehaviour<CharactorManager> {
 		decimal ret = 0;
 
 		for (int i = level; i < level+range; i++) {
-			ret += (decimal)(i * 7) + (decimal)(3.0f * (float)(Mathf.Pow(1.04f, (float)i)));
+			ret += i * 7 + (decimal)(3.0f * Mathf.Pow(1.04f, i));
 		}
 
 		return ret;
@@ -303,7 +301,6 @@ public class CharactorManager : SingletonMonoBehaviour<CharactorManager> {
 
 		int index = 0;
 
-		index = 0;
 		for (; index < player_list.Count; index++) {
 			if (player_list[index].GetNo() > val.GetNo()) {
 				break;

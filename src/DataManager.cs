@@ -372,11 +372,11 @@ public class DataManager : SingletonMonoBehaviour<DataManager>
 		base_gold = 0;
 
 		// The floor is capped at 3000 so the float power stays finite.
-		decimal floor_f = (decimal)Mathf.Min(floor, 3000);
+		decimal floor_f = Mathf.Min(floor, 3000);
 		// E.g. floor 11: 10/5 + 1.02^(11/1.2) ≈ 2 + 1.20 ≈ 3.20.
 		base_gold += (floor_f - 1) / 5 + (decimal)Mathf.Pow(1.02f, (float)floor_f / 1.2f);
 
 		// カードコンプリートで増える。
-		base_gold += base_gold * (decimal)SingletonMonoBehaviour<EnemyManager>.Instance.GetCardPercent () / 100;
+		base_gold += base_gold * SingletonMonoBehaviour<EnemyManager>.Instance.GetCardPercent () / 100;
 	}
 }

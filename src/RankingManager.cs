@@ -92,7 +92,7 @@ public class RankingManager : MonoBehaviour
                 {
                     // Atk is stored as a string by SaveHighScore, and RankingData parses it back
                     // to decimal.
-                    rankingDataList.Add(new RankingData(n++, obj["Name"] as string, System.Convert.ToInt32(obj["Floor"]), System.Convert.ToInt32(obj["Tensei"]), System.Convert.ToInt32(obj["Chara"]), System.Convert.ToInt32(obj["Other"]), obj["Atk"] as string, obj.ObjectId)); ;
+                    rankingDataList.Add(new RankingData(n++, obj["Name"] as string, System.Convert.ToInt32(obj["Floor"]), System.Convert.ToInt32(obj["Tensei"]), System.Convert.ToInt32(obj["Chara"]), System.Convert.ToInt32(obj["Other"]), obj["Atk"] as string, obj.ObjectId));
                 }
 
                 IsRankingDataValid = true;

@@ -34,7 +34,7 @@ public class ScriptGacha : MonoBehaviour
 		SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("se_cutin");
 		// Gems are spread evenly on a circle of radius 2 starting at the top (90 degrees); with
 		// dia 4 they sit at 90, 180, 270 and 360 degrees.
-		for (int i = 0; i < (int)dia; i++)
+		for (int i = 0; i < dia; i++)
 		{
 			// 360/dia is integer division, so the angle step is truncated whenever dia does not
 			// divide 360, e.g. 7 gems step by 51 degrees.
@@ -80,7 +80,7 @@ public class ScriptGacha : MonoBehaviour
 		if (data == null) {
 			effect.SetActive(true);
 			SingletonMonoBehaviour<PrefabPoolManager>.Instance.GetPrefab("Prefab/2D_PickItem_04", Vector2.zero, 3);
-			GameObject ins = Instantiate(Resources.Load<GameObject> ("Prefab/Player")) as GameObject;
+			GameObject ins = Instantiate(Resources.Load<GameObject> ("Prefab/Player"));
 			ins.transform.SetParent(SingletonMonoBehaviour<PlayManager>.Instance.GetCanvas ().transform, false);
 			ins.GetComponent<ScriptPlayer>().SetData(no, 1, 1, 1);
 			SingletonMonoBehaviour<CharactorManager>.Instance.AddPlayer(ins.GetComponent<ScriptPlayer>());

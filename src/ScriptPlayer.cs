@@ -229,19 +229,19 @@ public class ScriptPlayer : MonoBehaviour
 	public decimal GetAtkPlus(int val)
 	{
 		// 攻撃力
-		decimal plus_atk = (decimal)((level + val) * 2 - 2) + (decimal)(5f * Mathf.Pow(1.03f, level + val));
+		decimal plus_atk = ((level + val) * 2 - 2) + (decimal)(5f * Mathf.Pow(1.03f, level + val));
 
 		// アビリティ、キャラ数
 		if(ability_total_data.GetAtk() > 0)
 		{
-			plus_atk += (plus_atk * (decimal)ability_total_data.GetAtk() / 100);
+			plus_atk += (plus_atk * ability_total_data.GetAtk() / 100);
 		}
 
 		// A count of 1 gives no bonus. From 2 up, each copy counts as a full percent, e.g. count 5
 		// adds 5%.
 		if(this.count > 1)
 		{
-			plus_atk += plus_atk * (decimal)this.count / 100;
+			plus_atk += plus_atk * this.count / 100;
 		}
 
 		// 切り捨て
@@ -304,18 +304,18 @@ public class ScriptPlayer : MonoBehaviour
 	public void UpdateData()
 	{
 		// 攻撃力
-		atk = (decimal)(level * 2 - 2) + (decimal)(5 * Mathf.Pow(1.03f, level));
+		atk = (level * 2 - 2) + (decimal)(5 * Mathf.Pow(1.03f, level));
 
 		// アビリティ
 		if(ability_total_data.GetAtk() > 0)
 		{
-			atk += (atk * (decimal)ability_total_data.GetAtk() / 100);
+			atk += (atk * ability_total_data.GetAtk() / 100);
 		}
 
 		// キャラ数のボーナス
 		if(this.count > 1)
 		{
-			atk += atk * (decimal)this.count / 100;
+			atk += atk * this.count / 100;
 		}
 
 		atk = decimal.Floor(atk);
@@ -428,7 +428,7 @@ public class ScriptPlayer : MonoBehaviour
 		{
 			// クリティカル
 
-			damage *= (decimal)GetCriScale();
+			damage *= GetCriScale();
 			effect = "Prefab/e-lightning-hit-1";
 			se = "se_attack_cri";
 			is_cri = true;

@@ -89,7 +89,7 @@ public class ScriptRanking : MonoBehaviour
 		{
 			int rank = i + 1;
 
-			GameObject go = (GameObject)Instantiate(Resources.Load<GameObject>("Prefab/RankingDetail"));
+			GameObject go = Instantiate(Resources.Load<GameObject>("Prefab/RankingDetail"));
 			go.name = (i + 1).ToString();
 			go.GetComponent<RectTransform>().SetParent(content_all.transform, false);
 
@@ -121,7 +121,7 @@ public class ScriptRanking : MonoBehaviour
 		}
 
 		// 自分の順位
-		GameObject go_self = (GameObject)Instantiate(Resources.Load<GameObject>("Prefab/RankingDetail"));
+		GameObject go_self = Instantiate(Resources.Load<GameObject>("Prefab/RankingDetail"));
 		go_self.GetComponent<RectTransform>().SetParent(content_self.transform, false);
 		go_self.GetComponent<ScriptRankingDetail>().SetData(
 			RankingManager.Instance.GetRank(),

@@ -80,7 +80,7 @@ public class ScriptTensei : MonoBehaviour {
     SingletonMonoBehaviour<CharactorManager>.Instance.StopCharactor( true, false );
 
     // 縦横比を求める
-    float w_h			= (float) Screen.width / (float) Screen.height;
+    float w_h			= (float) Screen.width / Screen.height;
 
     // フェードイン　縦横比を計算する
     image_flash.gameObject.SetActive( true );

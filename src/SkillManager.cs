@@ -24,7 +24,7 @@ public class SkillManager : SingletonMonoBehaviour<SkillManager>
 
     private GameObject cutin;
 
-    private Vector2[] arrow_move = new Vector2[(int)ARROW_MAX];
+    private Vector2[] arrow_move = new Vector2[ARROW_MAX];
 
     /// <summary>
     /// スキルデータ
