@@ -448,11 +448,11 @@ public class AbilityManager : SingletonMonoBehaviour<AbilityManager> {
 
 
 			if (no == 1) {
-				r = 3;
+				r = ABILITY_CRI_PERCENT;
 				rare = 3;
 
 			} else if (no == 2) {
-				r = 0;
+				r = ABILITY_ATK;
 
 				rare = 4;
 			}

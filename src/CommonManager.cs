@@ -140,8 +140,8 @@ public class CommonManager : SingletonMonoBehaviour<CommonManager>
             int unit_cnt = str.Length - 1;
             int mod_cnt = (str.Length - 1) % 4 + 1;
             ret = str.Substring(0, mod_cnt);
-            // A single leading digit gets one decimal place, e.g. 1234567 gives "1.2" + "万"...
-            // wait, 7 digits gives mod_cnt 3, so "123万"; 10000 gives "1.0万".
+            // A single leading digit gets one decimal place: 10000 gives "1.0万", while 1234567
+            // has 7 digits, so mod_cnt is 3 and it gives "123万".
             if ((unit_cnt >= 4) && (mod_cnt <= 1))
             {
                 ret = ret + "." + str.Substring(mod_cnt, 1);

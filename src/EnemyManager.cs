@@ -221,11 +221,11 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager>
 		// and 2 give 2 and 4.
 		int cnt = -1;
 		for (int i = 0; i < RARE_MAX; i++) {
-			Sprite[] boss_list = Resources.LoadAll<Sprite> ("Image/Boss/" + (i + 1).ToString () + "/");
-			cnt += boss_list.Length;
+			Sprite[] boss_sprites = Resources.LoadAll<Sprite> ("Image/Boss/" + (i + 1).ToString () + "/");
+			cnt += boss_sprites.Length;
 			rare_list.Add (cnt);
-			for (int j = 0; j < boss_list.Length; j++) {
-				sprite_list.Add (boss_list [j]);
+			for (int j = 0; j < boss_sprites.Length; j++) {
+				sprite_list.Add (boss_sprites [j]);
 			}
 		}
 

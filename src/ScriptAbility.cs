@@ -99,22 +99,22 @@ public class ScriptAbility : MonoBehaviour {
             // previous icon sprite.
             switch (data.GetKind())
             {
-                case 0:
+                case AbilityManager.ABILITY_ATK:
                     value = "攻击+" + data.GetValue() + "%";
                     image_icon.sprite = Resources.Load<Sprite>("Image/sword");
                     break;
-                case 1:
+                case AbilityManager.ABILITY_SPEED:
                     // The value is in hundredths of a second, so 25 is shown as "0.25".
                     value = "速度-" + (data.GetValue() /100f).ToString() + "秒";
                     image_icon.sprite = Resources.Load<Sprite>("Image/boots");
                     break;
 
-                case 2:
+                case AbilityManager.ABILITY_CRI_SCALE:
                     value = "会心+" + data.GetValue() + "倍";
                     image_icon.sprite = Resources.Load<Sprite>("Image/axe");
                     break;
 
-                case 3:
+                case AbilityManager.ABILITY_CRI_PERCENT:
                     value = "会心率+" + data.GetValue() + "%";
                     image_icon.sprite = Resources.Load<Sprite>("Image/necklace");
                     break;

@@ -55,18 +55,18 @@ public class ScriptFriendPlayer : MonoBehaviour
 			}
 			if (SingletonMonoBehaviour<DataManager>.Instance.GetEffectAttack() == DataManager.EffectAttack.NORMAL)
 			{
-				var cname = "Prefab/hit-blue-2";
+				var path = "Prefab/hit-blue-2";
 				// Hit effect colours cycle blue, yellow, orange with i % 3.
 				switch (i % 3)
 				{
 					case 1:
-						cname = "Prefab/hit-yellow-2";
+						path = "Prefab/hit-yellow-2";
 						break;
 					case 2:
-						cname = "Prefab/hit-orange-2";
+						path = "Prefab/hit-orange-2";
 						break;
 				}
-				SingletonMonoBehaviour<PrefabPoolManager>.Instance.GetPrefab(cname, pos, 1f);
+				SingletonMonoBehaviour<PrefabPoolManager>.Instance.GetPrefab(path, pos, 1f);
 			}
 			SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("se_tap");
 			// Damage is dealt even when hit effects are turned off; only the visuals depend on the

@@ -101,7 +101,7 @@ public class ScriptOtherGet : MonoBehaviour {
 
         // The review prompt can appear only for a new card, outside the tutorial, while the review
         // flag is still 0, and when the random check passes.
-        if (is_new && !SingletonMonoBehaviour<TimeManager>.Instance.IsTutorial() && SingletonMonoBehaviour<DataManager>.Instance.GetReview() == 0 && SingletonMonoBehaviour<CommonManager>.Instance.GetRandom(1, 3))
+        if (is_new && !SingletonMonoBehaviour<TimeManager>.Instance.IsTutorial() && SingletonMonoBehaviour<DataManager>.Instance.GetReview() == (int)ScriptPlayData.REVIEW.TODO && SingletonMonoBehaviour<CommonManager>.Instance.GetRandom(1, 3))
             SingletonMonoBehaviour<PlayManager>.Instance.OnReview();//レビュー
 
         // The object goes back to the pool instead of being destroyed, so SetData must reset all

@@ -243,10 +243,10 @@ public class ScriptTensei : MonoBehaviour {
       });
     
     // プレハブ
-    GameObject	othget	= SingletonMonoBehaviour<PrefabPoolManager>.Instance.GetPrefab( "Prefab/OtherGet" );
+    GameObject	other_get	= SingletonMonoBehaviour<PrefabPoolManager>.Instance.GetPrefab( "Prefab/OtherGet" );
     // last_floor is captured at the start of OkCoroutine, so the card reflects the floor reached
     // before the rebirth. It stays 0 if OK2 somehow runs without OK.
-    othget.GetComponent<ScriptOtherGet>().SetData( SingletonMonoBehaviour<EnemyManager>.Instance.GetTenseiSprite( last_floor ), true );
+    other_get.GetComponent<ScriptOtherGet>().SetData( SingletonMonoBehaviour<EnemyManager>.Instance.GetTenseiSprite( last_floor ), true );
   }
 
   #endregion

@@ -18,12 +18,12 @@ public static class TextExtension {
 
         if (num_str.Length >= 5) {
             string[] unit = {"", "万", "亿", "兆", "京" ,"垓","秭","穣","穣","溝","澗","正","載","極","恒河沙","阿僧祇","那由他","不可思議","無量大数"};
-            var  num =  num_str.Length - 1;
-            var  four =   (num_str.Length - 1) % 4 + 1;
-            decimal_str = num_str.Substring(0,four);
+            var  unit_cnt =  num_str.Length - 1;
+            var  mod_cnt =   (num_str.Length - 1) % 4 + 1;
+            decimal_str = num_str.Substring(0,mod_cnt);
          
-            if (num >= 4) {
-                decimal_str = decimal_str + "." + num_str.Substring (four,2);
+            if (unit_cnt >= 4) {
+                decimal_str = decimal_str + "." + num_str.Substring (mod_cnt,2);
             }
 
             
@@ -31,7 +31,7 @@ public static class TextExtension {
             if (unit.Length >= 20) {
                 decimal_str = "∞";
             } else {
-                decimal_str +=  unit[num / 4];
+                decimal_str +=  unit[unit_cnt / 4];
             }
             
         } else {

@@ -52,14 +52,14 @@ public static class TextMeshProUGUIExtension {
 
         if (num_str.Length >= 5) {
             string[] unit = {"", "万", "亿", "兆", "京" ,"垓","秭","穣","穣","溝","澗","正","載","極","恒河沙","阿僧祇","那由他","不可思議","無量大数"};
-            var  num =  num_str.Length - 1;
-            var  four =   (num_str.Length - 1) % 4 + 1;
-            decimal_str = num_str.Substring(0,four);
+            var  unit_cnt =  num_str.Length - 1;
+            var  mod_cnt =   (num_str.Length - 1) % 4 + 1;
+            decimal_str = num_str.Substring(0,mod_cnt);
          
             // Only a one-digit lead gets a decimal, in smaller type: 12345 at size 40 becomes
             // "1<size=30>.2</size>万", while 123456 is "12万".
-            if (num >= 4 && four <= 1 ) {
-                decimal_str = decimal_str + "<size=" + font_size * 3 / 4 +">."+ num_str.Substring (four,1) + "</size>";
+            if (unit_cnt >= 4 && mod_cnt <= 1 ) {
+                decimal_str = decimal_str + "<size=" + font_size * 3 / 4 +">."+ num_str.Substring (mod_cnt,1) + "</size>";
             }
 
             
@@ -67,7 +67,7 @@ public static class TextMeshProUGUIExtension {
             if (64 <= unit.Length) {
                 decimal_str = "∞";
             } else {
-                decimal_str +=  unit[num / 4];
+                decimal_str +=  unit[unit_cnt / 4];
             }
             
         } else {
