@@ -603,7 +603,7 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
                     warning_enemy.transform.DOScale (new Vector2 (1f, 1f), 1.5f);
                 });
                 text_warning3.transform.DOScaleFromTo (4, 1, 0.2f, 0).OnComplete (()=>{
-                    text_warning3.transform.DOShakePosition (1.8f, 30f, 100, 90f, false, true).SetEase(Ease.Linear);;
+                    text_warning3.transform.DOShakePosition (1.8f, 30f, 100, 90f, false, true).SetEase(Ease.Linear);
                 });
                 // These three tweens share a 1.8 s delay, so the shrink, scale-up and fade happen
                 // together when the shake ends.
@@ -919,7 +919,7 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
                     };
                 ins.transform.DOPath (paths, 2.5f, PathType.Linear, PathMode.Full3D, 10).SetEase (Ease.Linear).SetRelative ().OnComplete (() => {
                     SingletonMonoBehaviour<PrefabPoolManager>.Instance.ReleasePrefab (ins.gameObject);
-                });;
+                });
 
                 
                 
@@ -940,7 +940,7 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
                     };
                 ins.transform.DOPath (paths, 2.5f, PathType.Linear, PathMode.Full3D, 10).SetEase (Ease.Linear).SetRelative ().OnComplete (() => {
                     SingletonMonoBehaviour<PrefabPoolManager>.Instance.ReleasePrefab (ins.gameObject);
-                });;
+                });
                 yield return new WaitForSeconds (0.1f);
             }
         }
@@ -1012,7 +1012,7 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
         
         ins.transform.DOMove (new Vector2 (x, y), time).SetRelative ().OnComplete (() => {
             SingletonMonoBehaviour<PrefabPoolManager>.Instance.ReleasePrefab (ins);
-        });;
+        });
     }
 
     /// <summary>
@@ -1103,7 +1103,7 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
             image_gold.transform.localScale = Vector2.one;
             gold_tween = image_gold.transform.DOScale (1.2f, 0.1f).SetLoops (2, LoopType.Yoyo);
             
-            if (SingletonMonoBehaviour<DataManager>.Instance.GetEffectCoin () == 1) {
+            if (SingletonMonoBehaviour<DataManager>.Instance.GetEffectCoin () == DataManager.EffectCoin.NORMAL) {
                 SingletonMonoBehaviour<PrefabPoolManager>.Instance.GetPrefab ("Prefab/Energy5", image_gold.transform.position, 1);
             }
         }
@@ -1125,7 +1125,7 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
             image_dia.transform.localScale = Vector2.one;
             dia_tween = image_dia.transform.DOScale (1.2f, 0.1f).SetLoops (2, LoopType.Yoyo);
             
-            if (SingletonMonoBehaviour<DataManager>.Instance.GetEffectCoin () == 1) {
+            if (SingletonMonoBehaviour<DataManager>.Instance.GetEffectCoin () == DataManager.EffectCoin.NORMAL) {
                 SingletonMonoBehaviour<PrefabPoolManager>.Instance.GetPrefab ("Prefab/Energy7", image_dia.transform.position, 1);
             }
         }
@@ -1675,7 +1675,7 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
             cri = true;
         }
 
-        if (SingletonMonoBehaviour<DataManager>.Instance.GetEffectAttack() == 1) {
+        if (SingletonMonoBehaviour<DataManager>.Instance.GetEffectAttack() == DataManager.EffectAttack.NORMAL) {
             string path = "Prefab/hit-blue-2";
             if (cri){
                 path = "Prefab/e-lightning-hit-1";

@@ -452,7 +452,7 @@ public class ScriptPlayer : MonoBehaviour
 
 
 		// エフェクト
-		if(SingletonMonoBehaviour<DataManager>.Instance.GetEffectAttack() == 1)
+		if(SingletonMonoBehaviour<DataManager>.Instance.GetEffectAttack() == DataManager.EffectAttack.NORMAL)
 		{
 			SingletonMonoBehaviour<PrefabPoolManager>.Instance.GetPrefab(effect, pos, 1.5f);
 		}
