@@ -1519,14 +1519,14 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
     /// </summary>
     public void TenseiStart () {
         SingletonMonoBehaviour<DataManager>.Instance.Tensei ();
-        GameObject[] destroy1 = GameObject.FindGameObjectsWithTag ("Coin");
-        for (int i = 0; i < destroy1.Length; i++) {
-            SingletonMonoBehaviour<PrefabPoolManager>.Instance.ReleasePrefab(destroy1[i]);
+        GameObject[] coin_list = GameObject.FindGameObjectsWithTag ("Coin");
+        for (int i = 0; i < coin_list.Length; i++) {
+            SingletonMonoBehaviour<PrefabPoolManager>.Instance.ReleasePrefab(coin_list[i]);
         }
 
-        GameObject[] destroy2 = GameObject.FindGameObjectsWithTag ("TREASURE");
-        for (int i = 0; i < destroy2.Length; i++) {
-            SingletonMonoBehaviour<PrefabPoolManager>.Instance.ReleasePrefab(destroy2[i]);
+        GameObject[] treasure_list = GameObject.FindGameObjectsWithTag ("TREASURE");
+        for (int i = 0; i < treasure_list.Length; i++) {
+            SingletonMonoBehaviour<PrefabPoolManager>.Instance.ReleasePrefab(treasure_list[i]);
         }
 
         UpdateTensei ();

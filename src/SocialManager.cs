@@ -42,28 +42,23 @@ public class SocialManager : SingletonMonoBehaviour<SocialManager> {
         	// The review flag is set before the store page opens, so it is recorded even if the
         	// user backs out.
         	SingletonMonoBehaviour<DataManager>.Instance.SetReview();
-		string url = URL_ANDROID;
-		Application.OpenURL(url);
+		Application.OpenURL(URL_ANDROID);
 	}
 
 	public void Developer() {
-		string url = URL_DEV_ANDROID;
-		Application.OpenURL(url);
+		Application.OpenURL(URL_DEV_ANDROID);
 	}
 	
 	public void HP() {
-        	string url = URL_HP;
-		Application.OpenURL(url);
+		Application.OpenURL(URL_HP);
 	}
 
 	public void BGMTwitter() {
-        	string url = "https://twitter.com/intent/follow?screen_name=example_composer";
-		Application.OpenURL(url);
+		Application.OpenURL("https://twitter.com/intent/follow?screen_name=example_composer");
 	}
 	
 	public void Follow() {
-        	string url = URL_FOLLOW;
-		Application.OpenURL(url);
+		Application.OpenURL(URL_FOLLOW);
 	}
 
 	public void OpenMailer() {
@@ -188,8 +183,6 @@ public class SocialManager : SingletonMonoBehaviour<SocialManager> {
 		// Random.Range with ints excludes the upper bound, so every keyword can be picked and none
 		// is out of range.
 		int idx = UnityEngine.Random.Range(0, keyword_list.Length);
-		string str = "#" + keyword_list[idx];
-
-		return str;
+		return "#" + keyword_list[idx];
 	}
 }

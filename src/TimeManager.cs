@@ -63,11 +63,11 @@ public class TimeManager : SingletonMonoBehaviour<TimeManager> {
 	//ログイン時間初期化
 	public int GetLoginDate() {
 		int login_count = 0;
-		int LOGINDATE = SingletonMonoBehaviour<DataBaseManager>.Instance.GetInt("LOGINDATE");
+		int login_date = SingletonMonoBehaviour<DataBaseManager>.Instance.GetInt("LOGINDATE");
 		// As a yyyyMMdd integer, a later day is always a larger number, so one increment happens
 		// per calendar day.
 		int now = int.Parse(DateTime.Now.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture));
-		if(LOGINDATE < now) {
+		if(login_date < now) {
 			login_count = SingletonMonoBehaviour<DataManager>.Instance.GetLoginCount();
 			login_count ++;
 			SingletonMonoBehaviour<DataManager>.Instance.SetLoginCount(login_count);
